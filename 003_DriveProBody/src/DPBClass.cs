@@ -72,7 +72,7 @@ namespace DriveProBody
         /// Maps a model to the name of its firmware zip. zipFileName becomes null, not "", when the
         /// model is unknown, because TryGetValue overwrites the "" default.
         /// </summary>
-        public static bool TryGetDeviceFWZipFileName(string model, out string zipFileName)
+        public static bool TryGetDeviceFWZipFileName(string model, ref string zipFileName)
         {
             zipFileName = "";
             if (DPBCommand.dicFWZipFileName.TryGetValue(model, out zipFileName))
@@ -5061,7 +5061,8 @@ namespace DriveProBody
             None = 0,
             Standby = 1,
             Copying = 2,
-            Finished = 3
+            Finished = 3,
+            Error = 4
         }
 
         /// <summary>

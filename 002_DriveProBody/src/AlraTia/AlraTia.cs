@@ -578,14 +578,14 @@ namespace DriveProBody.AlraTia
                         case "0":
                             {
                                 //none
-                                docking.DPBs[port].cameraInfo.backupStatus = DPBClass.BackupStatus.NONE;
+                                docking.DPBs[port].cameraInfo.backupStatus = DPBClass.BackupStatus.None;
                                 docking.DPBs[port].cameraInfo.backupprogress = "0";
                                 break;
                             }
                         case "1":
                             {
                                 //inprocess
-                                docking.DPBs[port].cameraInfo.backupStatus = DPBClass.BackupStatus.INPROCESS;
+                                docking.DPBs[port].cameraInfo.backupStatus = DPBClass.BackupStatus.Copying;
                                 if (dpb.TryGetValue("backupprogress", out string backupprogress))
                                     docking.DPBs[port].cameraInfo.backupprogress = Convert.ToInt32(Convert.ToDouble(backupprogress, System.Globalization.CultureInfo.InvariantCulture)*100, System.Globalization.CultureInfo.InvariantCulture).ToString();
                                 break;
@@ -593,7 +593,7 @@ namespace DriveProBody.AlraTia
                         case "2":
                             {
                                 //done
-                                docking.DPBs[port].cameraInfo.backupStatus = DPBClass.BackupStatus.FINISH;
+                                docking.DPBs[port].cameraInfo.backupStatus = DPBClass.BackupStatus.Finished;
                                 docking.DPBs[port].cameraInfo.backupprogress = "100";
                                 break;
                             }

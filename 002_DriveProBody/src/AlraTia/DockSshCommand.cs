@@ -4299,7 +4299,7 @@ namespace DriveProBody.AlraTia
                 return false;
             }
             string srcFileName = "";
-            if (!DPBClass.TryGetDeviceFWbinFileName(dpbInfo.cameraInfo.model, ref srcFileName))
+            if (!DPBClass.TryGetDeviceFWbinFileName(dpbInfo.cameraInfo.model, out srcFileName))
                 return false;
             if (!checkFileExist(docking, "/tmp/DPBFW/" + srcFileName))
             {
@@ -4788,7 +4788,7 @@ namespace DriveProBody.AlraTia
 
             DPD6N docking = new DPD6N();
             Camera dpbInfo = new Camera();
-            diskStatus = DPBClass.BackupStatus.NONE;
+            diskStatus = DPBClass.BackupStatus.None;
             if (!TryGetDPBInfo(UUID, out docking, out dpbInfo))
             {
                 return false;
@@ -4818,10 +4818,10 @@ namespace DriveProBody.AlraTia
                     switch (ret[1])
                     {
                         case 0:
-                            diskStatus = DPBClass.BackupStatus.NONE;
+                            diskStatus = DPBClass.BackupStatus.None;
                             break;
                         case 1:
-                            diskStatus = DPBClass.BackupStatus.Doing;
+                            diskStatus = DPBClass.BackupStatus.Copying;
                             break;
                         case 2:
                             diskStatus = DPBClass.BackupStatus.Finished;
@@ -4830,7 +4830,7 @@ namespace DriveProBody.AlraTia
                             diskStatus = DPBClass.BackupStatus.Error;
                             break;
                         default:
-                            diskStatus = DPBClass.BackupStatus.NONE;
+                            diskStatus = DPBClass.BackupStatus.None;
                             break;
                     }                    
 

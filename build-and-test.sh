@@ -1,0 +1,13 @@
+#!/bin/bash
+# Builds everything and runs the tests under Mono (the README's one test command).
+set -e
+cd "$(dirname "$0")"
+dotnet build DockingApp.sln
+set +e
+dotnet test DockingApp.sln --no-build 2>&1 | tee /tmp/dockingapp-test.log
+rc=${PIPESTATUS[0]}
+set -e
+# One closing line with the totals of all test assemblies.
+awk '/(Passed|Failed)!/ { for (i = 1; i <= NF; i++) { if ($i == "Failed:") f += $(i+1); if ($i == "Passed:") p += $(i+1) } }
+     END { gsub(",", "", p); printf "%d passed, %d failed\n", p, f }' /tmp/dockingapp-test.log
+exit $rc
