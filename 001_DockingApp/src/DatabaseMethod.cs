@@ -13,8 +13,8 @@ namespace DockingApp
     public static class DatabaseMethod
 
     {
-        //using for database operations
-        static DatabaseStructure DB = new DatabaseStructure();
+        //using for database operations; creates the tables that do not exist yet
+        static DatabaseStructure DB = new DatabaseStructure(global_var.DB_Name);
 
         private static string EscapeSqlText(string value)
         {

@@ -8,7 +8,6 @@ using DockingApp.Pages.DockingConnect;
 using System.Windows.Threading;
 using DockingApp.Pages.FileManage;
 using DockingApp.Pages.Titlelink;
-using NAudio.Dsp;
 using DockingApp.Pages.NewSettings;
 
 namespace DockingApp

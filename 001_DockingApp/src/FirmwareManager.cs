@@ -12,9 +12,7 @@ using System.Windows.Controls;
 using System.Windows.Forms;
 using System.Windows.Threading;
 using DriveProBody;
-using DriveProBody.Enum;
 using Sentry;
-using MessageBox = HandyControl.Controls.MessageBox;
 
 namespace DockingApp
 {
@@ -852,7 +850,7 @@ namespace DockingApp
                     var bytes = System.Text.Encoding.UTF8.GetBytes(errorMessage);
                     scope.AddAttachment(
                             data: bytes,
-                            filename: "Info.txt",
+                            fileName: "Info.txt",
                             type: AttachmentType.Default,
                             contentType: null
                     );

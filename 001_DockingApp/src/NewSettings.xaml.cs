@@ -1,5 +1,4 @@
 using DriveProBody.AlraTia;
-using DockingApp.Functions;
 using DockingApp.Pages.DockingConnect;
 using DockingApp.Pages.FileManage;
 using DockingApp.Pages.Titlelink;

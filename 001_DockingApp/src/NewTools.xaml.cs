@@ -12,7 +12,7 @@ using System.Text;
 using System.Windows.Interop;
 using FirstFloor.ModernUI.Windows.Dialogs;
 using DriveProBody.AlraTia;
-using DriveProBody.DPBClass;
+using static DriveProBody.DPBClass;
 
 
 
@@ -152,7 +152,7 @@ namespace DockingApp
                 if (camera.isOldDPB10 == true)
                     return DPB10_Old_UI;
                 isLock = camera.pwdremoveable;
-                if (camera.backupStatus == BackupStatus.Running)
+                if (camera.backupStatus == BackupStatus.Copying)
                 {
                     // Not awaited: it returns at its first await while the backup wait continues.
                     Backup_RefreshUI(true);
@@ -586,7 +586,7 @@ namespace DockingApp
                 {
                     return;
                 }
-                if (camera.backupStatus != BackupStatus.Running)
+                if (camera.backupStatus != BackupStatus.Copying)
                 {
                     break;
                 }

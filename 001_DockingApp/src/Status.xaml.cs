@@ -16,7 +16,6 @@ using DockingApp.Resources;
 using Microsoft.Win32;
 using DockingApp.Pages.NewTools;
 using Newtonsoft.Json;
-using DriveProBody.Services.USBDeviceMonitor;
 using System.Collections.Concurrent;
 using System.Runtime.Remoting.Contexts;
 
@@ -322,7 +321,7 @@ namespace DockingApp
             {
                 if (setSuccess == false)
                 {
-                    GeneralDialog state = GeneralDialog.ShowStateDialog(DockingApp.Resources.Resources.strErr, GeneralDialog.ResultStatus.Fail, "");
+                    ModernDialog state = GeneralDialog.ShowStateDialog(DockingApp.Resources.Resources.strErr, GeneralDialog.ResultStatus.Fail, "");
                     state.ShowDialog();
                 }
 

@@ -1,4 +1,4 @@
-using DriveProBody.DPBClass;
+using static DriveProBody.DPBClass;
 using System;
 
 namespace DockingApp

@@ -26,7 +26,7 @@ namespace DockingApp
         private static List<String> unlockWaitingList = new List<string>();
         static Object lockobj = new Object();
 
-        private static void USBEventWatcher()
+        public static void USBEventWatcher()
         {
             ManagementEventWatcher insertWatcher = new ManagementEventWatcher();
             ManagementEventWatcher removeWatcher = new ManagementEventWatcher();
@@ -123,11 +123,11 @@ namespace DockingApp
 
                     // Either user-label command is enough to mark the camera as supporting a
                     // non-ASCII label.
-                    if (DriveProBody.DPBClass.TryGetDeviceCmd(camera.model, camera.version, "DPB_UTF8_USERLABEL", ref defVal))
+                    if (DriveProBody.DPBClass.TryGetDeviceCmd(camera.model, camera.version, "DPB_UTF8_USERLABEL", out defVal))
                     {
                         isSupportRussianRetVal = true;
                     }
-                    else if (DriveProBody.DPBClass.TryGetDeviceCmd(camera.model, camera.version, "DPB_UNICODE_USERLABEL", ref defVal))
+                    else if (DriveProBody.DPBClass.TryGetDeviceCmd(camera.model, camera.version, "DPB_UNICODE_USERLABEL", out defVal))
                     {
                         isSupportRussianRetVal = true;
                     }
@@ -286,7 +286,7 @@ namespace DockingApp
         /// <summary>
         /// Polls every 5 s on a thread-pool timer, so OnTimedEvent can overlap a USB rescan.
         /// </summary>
-        private static void CheckBackUpStatus()
+        public static void CheckBackUpStatus()
         {
             Timer aTimer = new System.Timers.Timer();
             aTimer.Elapsed += new ElapsedEventHandler(OnTimedEvent);
@@ -597,19 +597,19 @@ namespace DockingApp
                         dpbInfo.status.BackupProgress = backUpInfo.Progress;
                         dpbInfo.status.BackupFileName = backUpInfo.FileName;
                         dpbInfo.status.CurrentCount = backUpInfo.CompleteFileNum.ToString() + " / " + backUpInfo.TotalFile.ToString();
-                        dpbInfo.status.BackupLEDStatus = DriveProBody.DPBClass.BackupStatus.BACKUP_STATUS_BLINK_RED;
+                        dpbInfo.status.BackupLEDStatus = DriveProBody.DPBClass.BackupStatus.Copying;
                         break;
                     case BackupProcStatus.BackUpProc_Cmplt:
                         // The LED check limits the completion thread. Once green is set, later
                         // ticks in Cmplt start no new one.
-                        if (dpbInfo.status.BackupLEDStatus != DriveProBody.DPBClass.BackupStatus.BACKUP_STATUS_GREEN)
+                        if (dpbInfo.status.BackupLEDStatus != DriveProBody.DPBClass.BackupStatus.Finished)
                         {
                             new Thread(new ThreadStart(() =>
                             {
                                 Thread.CurrentThread.IsBackground = true;
                                 dpbInfo.status.isDoingBackup = false;
                                 dpbInfo.status.BackupProgress = 100;
-                                dpbInfo.status.BackupLEDStatus = DriveProBody.DPBClass.BackupStatus.BACKUP_STATUS_GREEN;
+                                dpbInfo.status.BackupLEDStatus = DriveProBody.DPBClass.BackupStatus.Finished;
                                 dpb.SetBackupStatus(dpbInfo.status.BackupLEDStatus);
                             })).Start();
                         }
@@ -628,17 +628,17 @@ namespace DockingApp
                     case BackupProcStatus.BackUpProc_Unplugged:
                     case BackupProcStatus.BackUpProc_NoFile:
                         dpbInfo.status.isDoingBackup = false;
-                        dpbInfo.status.BackupLEDStatus = DriveProBody.DPBClass.BackupStatus.BACKUP_STATUS_GREEN;
+                        dpbInfo.status.BackupLEDStatus = DriveProBody.DPBClass.BackupStatus.Finished;
                         break;
                     case BackupProcStatus.BackUpProc_Wait:
-                        dpbInfo.status.BackupLEDStatus = DriveProBody.DPBClass.BackupStatus.BACKUP_STATUS_BLINK_GREEN;
+                        dpbInfo.status.BackupLEDStatus = DriveProBody.DPBClass.BackupStatus.Standby;
                         break;
                     case BackupProcStatus.BackUpProc_None:
                         break;
                     default:
                         dpbInfo.status.isDoingBackup = false;
                         dpbInfo.status.BackupFileName = backUpInfo.FileName;
-                        dpbInfo.status.BackupLEDStatus = DriveProBody.DPBClass.BackupStatus.BACKUP_STATUS_YELLOW;
+                        dpbInfo.status.BackupLEDStatus = DriveProBody.DPBClass.BackupStatus.Error;
                         break;
                 }
 
@@ -654,9 +654,9 @@ namespace DockingApp
             {
                 // A job that was blinking red but is no longer tracked lost its bookkeeping, so
                 // the LED turns yellow.
-                if (dpbInfo.status.BackupLEDStatus == DriveProBody.DPBClass.BackupStatus.BACKUP_STATUS_BLINK_RED)
+                if (dpbInfo.status.BackupLEDStatus == DriveProBody.DPBClass.BackupStatus.Copying)
                 {
-                    dpbInfo.status.BackupLEDStatus = DriveProBody.DPBClass.BackupStatus.BACKUP_STATUS_YELLOW;
+                    dpbInfo.status.BackupLEDStatus = DriveProBody.DPBClass.BackupStatus.Error;
                     dpb.SetBackupStatus(dpbInfo.status.BackupLEDStatus);
                 }
             }
@@ -678,11 +678,11 @@ namespace DockingApp
                 string password = "";
                 // With no stored password for the uuid, TryGetValue leaves password null.
                 global_var.PasswordList.TryGetValue(dpbInfo.camera.uuid, out password);
-                await System.Threading.Tasks.Task.Factory.StartNew(() => dpbInfo.camera.FormatDisk(password, withBackupFolder: true));
+                await System.Threading.Tasks.Task.Factory.StartNew(() => dpbInfo.camera.FormatDisk(password, isCompleteFormat: true));
             }
             else
             {
-                await System.Threading.Tasks.Task.Factory.StartNew(() => dpbInfo.camera.FormatDisk(null, withBackupFolder: true));
+                await System.Threading.Tasks.Task.Factory.StartNew(() => dpbInfo.camera.FormatDisk(null, isCompleteFormat: true));
             }
 
             await System.Threading.Tasks.Task.Delay(5000);
@@ -715,7 +715,7 @@ namespace DockingApp
                 // global_var.S caps parallel backups. The LED turns blinking red only once a slot
                 // is held.
                 global_var.S.WaitOne();    // Cap the number of concurrent backup tasks here
-                dpbInfo.status.BackupLEDStatus = DriveProBody.DPBClass.BackupStatus.BACKUP_STATUS_BLINK_RED;
+                dpbInfo.status.BackupLEDStatus = DriveProBody.DPBClass.BackupStatus.Copying;
                 dpb.SetBackupStatus(dpbInfo.status.BackupLEDStatus);
                 BackupRetVal = Backup_Thread.ThreadBackup(threadProcessData);
             }
@@ -726,7 +726,7 @@ namespace DockingApp
                 // state.
                 if (BackupRetVal == BackupThreadPoolStatus.BackupThreadWaitLine || BackupRetVal == BackupThreadPoolStatus.BackupThreadError)
                 {
-                    dpbInfo.status.BackupLEDStatus = DriveProBody.DPBClass.BackupStatus.BACKUP_STATUS_BLINK_GREEN;
+                    dpbInfo.status.BackupLEDStatus = DriveProBody.DPBClass.BackupStatus.Standby;
                     dpb.SetBackupStatus(dpbInfo.status.BackupLEDStatus);
                 }
             }

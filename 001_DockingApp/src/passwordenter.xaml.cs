@@ -1,6 +1,4 @@
 using DriveProBody;
-using DriveProBody.DeviceCmd;
-using DriveProBody.DPBClass;
 using DriveProBody.AlraTia;
 using Microsoft.AppCenter.Crashes;
 using Sentry;

@@ -4804,13 +4804,29 @@ namespace DriveProBody
         {
             RES_1080P = 0,
             RES_720P = 1,
-            RES_480P = 2
+            RES_480P = 2,
+            // DB5070/DB5071 read the same numbers as these four resolutions.
+            RESOLUTION_1440P_60FPS = 0,
+            RESOLUTION_1440P_30FPS = 1,
+            RESOLUTION_1080P_30FPS = 2,
+            RESOLUTION_720P_30FPS = 3
         }
 
         public enum IsEnableStatement : ushort
         {
             DISABLE = 0,
             ENABLE = 1
+        }
+
+        /// <summary>
+        /// Values of the VOICE_RECORDING setting (written as IsEnableStatement): off leaves the
+        /// snapshot key on Wi-Fi (DPB20/DPB52) or on IR (other models), on makes it record voice.
+        /// </summary>
+        public enum VOICE_RECORDING : ushort
+        {
+            WIFI = 0,
+            IR = 0,
+            VOICE = 1
         }
         public enum VIDEOLENGTH : ushort
         {

@@ -1,4 +1,3 @@
-using DockingApp.ClassInstance;
 using FirstFloor.ModernUI.Presentation;
 using FirstFloor.ModernUI.Windows.Controls;
 using Sentry;

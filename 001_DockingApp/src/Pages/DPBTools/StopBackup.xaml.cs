@@ -1,6 +1,6 @@
 using DockingApp.BackUpProc;
 using DockingApp.Resources;
-using DriveProBody.DPBClass;
+using static DriveProBody.DPBClass;
 using DriveProBody.AlraTia;
 using Microsoft.AppCenter.Crashes;
 using Sentry;

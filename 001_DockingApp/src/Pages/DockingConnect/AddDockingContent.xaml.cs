@@ -1,5 +1,3 @@
-using DockingApp.Entities.NetworkType;
-using DockingApp.Resources.Tools;
 using FirstFloor.ModernUI.Windows.Controls;
 using Microsoft.AppCenter.Crashes;
 using Sentry;

@@ -9,12 +9,10 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Threading;
 using DockingApp.Resources;
-using DriveProAgileX.DriveProConfigure.DriveConfig.Desktop;
 using DriveProBody;
 using DriveProBody.AlraTia;
 using FirstFloor.ModernUI.Windows.Controls;
 using LibVLCSharp.Shared;
-using TsUpdateToolLibUI;
 using static DriveProBody.DPBClass;
 
 namespace DockingApp.Pages.DockingConnect
@@ -65,7 +63,7 @@ namespace DockingApp.Pages.DockingConnect
                 SetHostCBox.Visibility = Visibility.Hidden;
                 return;
             }
-            if (DPBClass.TryGetDeviceCmd(CurrCamera.Model, CurrCamera.Version, DPBItem, ref channel) == false)
+            if (DPBClass.TryGetDeviceCmd(CurrCamera.Model, CurrCamera.Version, DPBItem, out channel) == false)
             {
                 SetHostCBox.Visibility = Visibility.Hidden;
             }
@@ -120,7 +118,7 @@ namespace DockingApp.Pages.DockingConnect
             string key = "DPB_" + DPBItem;
             int channel = 0;
 
-            if (DPBClass.TryGetDeviceCmd(CurrCamera.Model, CurrCamera.Version, key, ref channel) == false)
+            if (DPBClass.TryGetDeviceCmd(CurrCamera.Model, CurrCamera.Version, key, out channel) == false)
             {
                 bRt = false;
             }
@@ -129,13 +127,13 @@ namespace DockingApp.Pages.DockingConnect
                 if (SetHostCBox.IsChecked == true)
                 {
                     bRt &= await Task.Factory.StartNew(() =>
-                            networkCamera.SetBLETriggerHost(IsEnableStatement.Enable)
+                            networkCamera.SetBLETriggerHost(IsEnableStatement.ENABLE)
                     );
                 }
                 else
                 {
                     bRt &= await Task.Factory.StartNew(() =>
-                        networkCamera.SetBLETriggerHost(IsEnableStatement.Disable)
+                        networkCamera.SetBLETriggerHost(IsEnableStatement.DISABLE)
                     );
                 }
             }
@@ -143,7 +141,7 @@ namespace DockingApp.Pages.DockingConnect
             if (number > 0)
             {
                 bRt = await Task.Factory.StartNew(() =>
-                        networkCamera.SetTeamSync(IsEnableStatement.Enable)
+                        networkCamera.SetTeamSync(IsEnableStatement.ENABLE)
                 );
                 await Task.Delay(1000);
                 if (bRt)
@@ -157,15 +155,15 @@ namespace DockingApp.Pages.DockingConnect
             {
                 // For group 0 the host is also turned off, both in the UI and on supporting
                 // devices, before team sync is disabled and group 0 is written.
-                if (DPBClass.TryGetDeviceCmd(CurrCamera.Model, CurrCamera.Version, key, ref channel))
+                if (DPBClass.TryGetDeviceCmd(CurrCamera.Model, CurrCamera.Version, key, out channel))
                 {
                     SetHostCBox.IsChecked = false;
                     bRt = await Task.Factory.StartNew(() =>
-                        networkCamera.SetBLETriggerHost(IsEnableStatement.Disable)
+                        networkCamera.SetBLETriggerHost(IsEnableStatement.DISABLE)
                     );
                 }
                 bRt = await Task.Factory.StartNew(() =>
-                        networkCamera.SetTeamSync(IsEnableStatement.Disable)
+                        networkCamera.SetTeamSync(IsEnableStatement.DISABLE)
                 );
                 await Task.Delay(1000);
                 if (bRt)

@@ -76,7 +76,7 @@ namespace DockingApp.Pages.DockingConnect
             string capabilityType = "DPB_" + DriveProBody.DPBClass.EnumSettings.BLE_TRIGGER_HOST;
             // Short-circuit: Team is parsed only when the firmware reports the capability. The
             // role stays hidden for an unsupported model or firmware, or when the team group is 0.
-            if (!DriveProBody.DPBClass.TryGetDeviceCmd(Model, Firmware, capabilityType, ref capability) || int.Parse(Team) == 0)
+            if (!DriveProBody.DPBClass.TryGetDeviceCmd(Model, Firmware, capabilityType, out capability) || int.Parse(Team) == 0)
             {
                 cameraRoleTitle.Visibility = Visibility.Collapsed;
                 cameraRole.Visibility = Visibility.Collapsed;

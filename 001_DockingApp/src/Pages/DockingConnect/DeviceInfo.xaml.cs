@@ -360,25 +360,25 @@ namespace DockingApp.Pages.DockingConnect
                         DeviceBackupStatus = networkCamera.cameraInfo.backupStatus;
 
                         bool bStatusOK = true;
-                        // Backup shows the camera's live progress, BackupDone shows 100 and any
-                        // other state shows 0. Only BackupDone can lead to the green status.
+                        // Copying shows the camera's live progress, Finished shows 100 and any
+                        // other state shows 0. Only Finished can lead to the green status.
                         switch (DeviceBackupStatus)
                         {
-                            case BackupStatus.Backup:
+                            case BackupStatus.Copying:
                                 {
                                     DeviceBackupProgress = networkCamera.cameraInfo.backupprogress;
                                     bStatusOK = false;
                                     break;
                                 }
-                            case BackupStatus.BackupDone:
+                            case BackupStatus.Finished:
                                 {
                                     DeviceBackupProgress = "100";
-                                    // BackupDone is the only case that leaves bStatusOK at its
+                                    // Finished is the only case that leaves bStatusOK at its
                                     // initial true.
                                     bStatusOK = bStatusOK;
                                     break;
                                 }
-                            case BackupStatus.Idle:
+                            case BackupStatus.Standby:
                             default:
                                 {
                                     DeviceBackupProgress = "0";
@@ -388,7 +388,7 @@ namespace DockingApp.Pages.DockingConnect
                         }
                         // && binds tighter than ?:, so this reads (bStatusOK && level == "100") ?
                         // true : false. The tile is green only after a finished backup and with
-                        // battery text exactly "100". BackupDone at "99" stays orange, and so does
+                        // battery text exactly "100". Finished at "99" stays orange, and so does
                         // "100" while a backup is still running.
                         bStatusOK = bStatusOK && (networkCamera.cameraInfo.batterylevel == "100") ? true : false;
                         DeviceStatusColor = bStatusOK;

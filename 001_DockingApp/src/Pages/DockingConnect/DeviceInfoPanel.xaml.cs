@@ -6,7 +6,7 @@ using FirstFloor.ModernUI.Windows.Controls;
 using Microsoft.AppCenter.Crashes;
 using DockingApp.Pages.NewTools;
 using DriveProBody.AlraTia;
-using DriveProBody.DPBClass;
+using static DriveProBody.DPBClass;
 
 namespace DockingApp.Pages.DockingConnect
 {
@@ -204,12 +204,12 @@ namespace DockingApp.Pages.DockingConnect
                                 // Locked or backing-up cameras are only counted. Every other
                                 // outdated camera starts its upgrade right here, so upgrades are
                                 // already running before any warning is shown.
-                                if (Dock.DPBs[i].IsLock || Dock.DPBs[i].backupStatus == BackupStatus.Backup)
+                                if (Dock.DPBs[i].IsLock || Dock.DPBs[i].backupStatus == BackupStatus.Copying)
                                 {
                                     if (Dock.DPBs[i].IsLock)
                                         lockCount++;
 
-                                    if (Dock.DPBs[i].backupStatus == BackupStatus.Backup)
+                                    if (Dock.DPBs[i].backupStatus == BackupStatus.Copying)
                                         backupCount++;
 
                                     // notLockCount counts each skipped camera once, even when it

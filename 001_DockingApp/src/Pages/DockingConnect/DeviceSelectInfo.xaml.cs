@@ -1,11 +1,8 @@
 using DockingApp.Pages.NewTools;
 using DockingApp.Resources;
 using DriveProBody;
-using DriveProBody.DPBClass;
-using DriveProBody.Log;
 using DriveProBody.AlraTia;
 using FirstFloor.ModernUI.Windows.Controls;
-using HandyControl.Tools.Extension;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -17,7 +14,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Threading;
-using Instance = DriveProBody.Log.Instance;
 
 namespace DockingApp.Pages.DockingConnect
 {
@@ -130,7 +126,7 @@ namespace DockingApp.Pages.DockingConnect
         }
 
         private string dvcBatteryStatus = "";
-        DPBClass.BackupStatus dvcBackupStatus = DPBClass.BackupStatus.Non;
+        DPBClass.BackupStatus dvcBackupStatus = DPBClass.BackupStatus.None;
         /// <summary>
         /// A non-empty value is stored and shown with a "%" suffix. An empty value only changes the
         /// text. The icon is always refreshed from the stored value, so an empty reading keeps the
@@ -361,12 +357,12 @@ namespace DockingApp.Pages.DockingConnect
 
                         // The status is green only when the backup is Finished and the battery
                         // reads exactly "100". For example, Finished with "100" is green, Finished
-                        // with "95" is orange, and Start or Non is always orange.
+                        // with "95" is orange, and Copying or None is always orange.
                         bool isDeviceStateOK = true;
 
                         switch (DeviceBackupStatus)
                         {
-                            case DPBClass.BackupStatus.Start:
+                            case DPBClass.BackupStatus.Copying:
                                 DeviceBackupStatusInfo = networkCamera.cameraInfo.backupprogress;
                                 isDeviceStateOK = false;
                                 break;
@@ -376,7 +372,7 @@ namespace DockingApp.Pages.DockingConnect
                                 // decides.
                                 isDeviceStateOK &= true;
                                 break;
-                            case DPBClass.BackupStatus.Non:
+                            case DPBClass.BackupStatus.None:
                             default:
                                 DeviceBackupStatusInfo = "0";
                                 isDeviceStateOK &= false;
@@ -562,7 +558,7 @@ namespace DockingApp.Pages.DockingConnect
                 }
                 // The unlocked state is re-read from the dock matching IPAddress, using the camera
                 // matching UUID. If either is not found, the lock icon keeps its old state.
-                DPD6N dPD6N = AlraTia.AlraTia.DPD6Ns.Find(x => x.DockInfo.DockingIP == IPAddress);
+                DPD6N dPD6N = AlraTia.DPD6Ns.Find(x => x.DockInfo.DockingIP == IPAddress);
                 if (dPD6N != null)
                 {
                     networkCamera = dPD6N.DPBs.FirstOrDefault(dpb => dpb.UUID == UUID);

@@ -1,4 +1,3 @@
-using DriveProBody.Log;
 using DriveProBody.AlraTia;
 using System;
 using System.Windows;

@@ -1,4 +1,3 @@
-using DockingApp.Resources.Tools;
 using Microsoft.AppCenter.Crashes;
 using Sentry;
 using System;

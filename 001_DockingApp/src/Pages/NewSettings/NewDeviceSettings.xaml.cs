@@ -1,4 +1,3 @@
-using DriveProBody.Log;
 using DriveProBody.AlraTia;
 using FirstFloor.ModernUI.Windows.Controls;
 using Microsoft.AppCenter.Crashes;
@@ -11,7 +10,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
-using TrackingClasses_GA4;
+using static DockingApp.TrackingClasses_GA4;
 
 namespace DockingApp.Pages.NewSettings
 {
@@ -228,8 +227,8 @@ namespace DockingApp.Pages.NewSettings
                 {
                     switch (curr.Model)
                     {
-                        case ModelName.DPB20:
-                        case ModelName.DPB52:
+                        case DriveProBody.Constants.MODEL_DPB20:
+                        case DriveProBody.Constants.MODEL_DPB52:
                             SnapShotPanel_WIFI.Visibility = Visibility.Visible;
                             SnapShotPanel_IR.Visibility = Visibility.Collapsed;
                             if(settings.VOICE_RECORDING == (int)DriveProBody.DPBClass.VOICE_RECORDING.WIFI)
@@ -392,8 +391,8 @@ namespace DockingApp.Pages.NewSettings
             int value = -1;
             switch (global_var.selectCamera.Model)
             {
-                case ModelName.DPB20:
-                case ModelName.DPB52:
+                case DriveProBody.Constants.MODEL_DPB20:
+                case DriveProBody.Constants.MODEL_DPB52:
                     value = DeviceSnapShot_WIFI.SelectedIndex;
                     try
                     {

@@ -1,4 +1,3 @@
-using DockingApp.Pages.OldSettings;
 using DriveProBody;
 using DriveProBody.AlraTia;
 using FirstFloor.ModernUI.Presentation;
@@ -15,7 +14,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using TrackingClasses_GA4;
+using static DockingApp.TrackingClasses_GA4;
 
 namespace DockingApp.Pages.NewSettings
 {
@@ -795,8 +794,8 @@ namespace DockingApp.Pages.NewSettings
                         VideoAutoMode.IsEnabled = false;
                         await Task.Run(() =>
                         {
-                            global_var.selectCamera.SetAutoMode(DPBClass.IsEnableStatement.Disable);
-                            global_var.selectCamera.SetPowerSaving(DPBClass.IsEnableStatement.Enable);
+                            global_var.selectCamera.SetAutoMode(DPBClass.IsEnableStatement.DISABLE);
+                            global_var.selectCamera.SetPowerSaving(DPBClass.IsEnableStatement.ENABLE);
                         });
                         break;
                     case 0:
@@ -814,7 +813,7 @@ namespace DockingApp.Pages.NewSettings
                         }
                         // Power saving Disable is sent on every non-power-saving choice, even when
                         // it is already off.
-                        await Task.Run(() => global_var.selectCamera.SetPowerSaving(DPBClass.IsEnableStatement.Disable));
+                        await Task.Run(() => global_var.selectCamera.SetPowerSaving(DPBClass.IsEnableStatement.DISABLE));
                         break;
                 }
             }

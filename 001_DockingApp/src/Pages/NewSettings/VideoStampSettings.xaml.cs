@@ -1,7 +1,6 @@
 using AForge.Video;
-using DockingApp.Pages.AppSettings;
 using DriveProBody;
-using DriveProBody.DPBClass;
+using static DriveProBody.DPBClass;
 using DriveProBody.AlraTia;
 using LibVLCSharp.WPF;
 using Microsoft.AppCenter.Analytics;

@@ -1,5 +1,5 @@
 using DriveProBody;
-using DriveProBody.DPBClass;
+using static DriveProBody.DPBClass;
 using DriveProBody.AlraTia;
 using DockingApp.Resources;
 using FirstFloor.ModernUI.Windows.Controls;

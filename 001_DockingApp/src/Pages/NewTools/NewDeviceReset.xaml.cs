@@ -1,4 +1,3 @@
-using DockingApp.Pages.Tools;
 using FirstFloor.ModernUI.Windows.Controls;
 using Sentry;
 using System;
@@ -9,7 +8,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
-using USBCamera;
+using static DockingApp.USBCamera;
 
 namespace DockingApp.Pages.NewTools
 {

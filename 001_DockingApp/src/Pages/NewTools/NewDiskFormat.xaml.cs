@@ -1,5 +1,4 @@
 using DriveProBody.AlraTia;
-using DriveProBody.AlraTia.Config;
 using FirstFloor.ModernUI.Windows.Controls;
 using System;
 using System.Collections.Generic;
@@ -11,8 +10,8 @@ using System.Windows.Media;
 using _Resources = DockingApp.Resources;
 using DockingApp.Pages.NewTools;
 using Task = System.Threading.Tasks.Task;
-using TrackingClasses;
-using TrackingClasses_GA4;
+using static DockingApp.TrackingClasses;
+using static DockingApp.TrackingClasses_GA4;
 namespace DockingApp.Pages.NewTools
 {
     /// <summary>

@@ -1,6 +1,4 @@
-using DockingApp.HelperClasses;
 using DockingApp.Pages.NewSettings;
-using DockingApp.TrackingClasses;
 using DriveProBody;
 using DriveProBody.AlraTia;
 using FirstFloor.ModernUI.Windows.Controls;

@@ -9,11 +9,8 @@ using System.Globalization;
 using Microsoft.Win32;
 using System.Reflection;
 using FirstFloor.ModernUI.Windows.Controls;
-using DockLib;
 using FirstFloor.ModernUI.Presentation;
 using DockingApp.Pages;
-using FirmwareManager;
-using DockingApp.CustomWindow;
 using DockingApp.Pages.ReleaseNote;
 
 

@@ -15,7 +15,6 @@ using System.Windows.Controls.Primitives;
 using Window = System.Windows.Window;
 using MessageBox = System.Windows.MessageBox;
 using System.Management;
-using Microsoft.Win32.TaskScheduler;
 using System.Data.OleDb;
 using System.Data.SQLite;
 using Microsoft.Web.WebView2.Core;

@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using DriveProBody;
 using FirstFloor.ModernUI.Windows.Controls;
-using HandyControl.Controls;
 
 namespace DockingApp.Pages.ReleaseNote
 {

@@ -6,7 +6,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using DockingApp.Pages.ReleaseNote;
-using FirmwareManager;
+using static DockingApp.FirmwareManager;
 
 namespace DockingApp.Pages.ReleaseNote
 {

@@ -1,0 +1,43 @@
+// Stand-in for the ModernUI WPF control library: loading the page a Uri names, shared by
+// ModernFrame and ModernTab.
+using System;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace FirstFloor.ModernUI.Windows
+{
+    /// <summary>Turns a page Uri (e.g. "/Pages/X.xaml") into the page object.</summary>
+    public static class ContentLoader
+    {
+        /// <summary>
+        /// Loads the xaml resource of the running application. A page that cannot be loaded is
+        /// shown as a text block holding the reason, so the host still displays something.
+        /// </summary>
+        public static object Load(Uri source)
+        {
+            if (source == null)
+            {
+                return null;
+            }
+            try
+            {
+                return Application.LoadComponent(source);
+            }
+            catch (Exception ex)
+            {
+                return new TextBlock { Text = source.OriginalString + ": " + ex.Message, TextWrapping = TextWrapping.Wrap };
+            }
+        }
+    }
+}
+
+namespace FirstFloor.ModernUI.Windows.Dialogs
+{
+    /// <summary>The captions of the built-in dialog buttons.</summary>
+    public static class DialogButtonCaptions
+    {
+        public const string Ok = "OK";
+        public const string Cancel = "Cancel";
+        public const string Close = "Close";
+    }
+}
