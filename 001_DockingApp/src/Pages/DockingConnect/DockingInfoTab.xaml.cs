@@ -30,6 +30,14 @@ namespace DockingApp.Pages.DockingConnect
 
             foreach (string zone in DPD6N.timeZoneList)
                 TimeZoneCombo.Items.Add(zone);
+            // Both time buttons act on the zone chosen here, so they wait for a choice.
+            TimeZoneBtn.IsEnabled = false;
+            SyncTimeBtn.IsEnabled = false;
+            TimeZoneCombo.SelectionChanged += (s, e) =>
+            {
+                TimeZoneBtn.IsEnabled = TimeZoneCombo.SelectedIndex >= 0;
+                SyncTimeBtn.IsEnabled = TimeZoneCombo.SelectedIndex >= 0;
+            };
 
             ShowDockInfo();
             if (dock == null)

@@ -163,7 +163,7 @@ namespace DockingApp.Pages.FileManage
             }
         }
 
-        private string selfpath = @"/Pages/FileManage.xaml";
+        private string selfpath = @"/FileManage.xaml";
         private Uri playIconUri = new Uri("/Images/FileManager_Play.png", UriKind.Relative);
         private Uri pauseIconUri = new Uri("/Images/FileManager_Pause.png", UriKind.Relative);
         private string playVideoFilePath = "";

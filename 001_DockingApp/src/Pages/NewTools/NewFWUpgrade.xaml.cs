@@ -162,8 +162,10 @@ namespace DockingApp.Pages.NewTools
                         bIsUpdate = FirmwareManager.UpdateVersionCompare(mVersionInfo.version, version);
                     }
 
-                    // Upgrade and password buttons and the tip are hidden on every reload.
-                    this.UpgradeBtn.Visibility = Visibility.Hidden;
+                    // The upgrade button shows only when a newer firmware is available; the
+                    // password button and the tip are hidden on every reload.
+                    this.UpgradeBtn.Visibility = bIsUpdate ? Visibility.Visible : Visibility.Hidden;
+                    this.UpgradeBtn.IsEnabled = bIsUpdate;
                     this.PWDDisableBtn.Visibility = Visibility.Hidden;
                     this.UpgradeTip.Visibility = Visibility.Hidden;
                     // What's New is offered only for models with a release-note entry.
