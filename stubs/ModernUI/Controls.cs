@@ -279,7 +279,7 @@ namespace FirstFloor.ModernUI.Windows.Controls
 
     /// <summary>
     /// Its Links as a row (Layout Tab) or a column (Layout List) beside the page of SelectedSource.
-    /// Choosing a link sets SelectedSource; each change loads the page and raises SelectedSourceChanged.
+    /// Choosing a link sets SelectedSource; each change loads that page and raises SelectedSourceChanged.
     /// </summary>
     public class ModernTab : Control
     {
@@ -332,10 +332,14 @@ namespace FirstFloor.ModernUI.Windows.Controls
             ApplyLayout();
         }
 
+        /// <summary>No source (e.g. the selected link was removed) shows no page and raises no event.</summary>
         private void OnSelectedSourceChanged(Uri source)
         {
             SetValue(PageProperty, ContentLoader.Load(source));
-            SelectedSourceChanged?.Invoke(this, new SourceEventArgs(source));
+            if (source != null)
+            {
+                SelectedSourceChanged?.Invoke(this, new SourceEventArgs(source));
+            }
         }
 
         private void ApplyLayout()

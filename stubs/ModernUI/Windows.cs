@@ -1,5 +1,5 @@
-// Stand-in for the ModernUI WPF control library: loading the page a Uri names, shared by
-// ModernFrame and ModernTab.
+// Stand-in for the ModernUI WPF control library: the helpers of the controls, kept internal. They
+// also give the namespaces the project imports (FirstFloor.ModernUI.Windows and .Dialogs) a type.
 using System;
 using System.Windows;
 using System.Windows.Controls;
@@ -7,13 +7,13 @@ using System.Windows.Controls;
 namespace FirstFloor.ModernUI.Windows
 {
     /// <summary>Turns a page Uri (e.g. "/Pages/X.xaml") into the page object.</summary>
-    public static class ContentLoader
+    internal static class ContentLoader
     {
         /// <summary>
         /// Loads the xaml resource of the running application. A page that cannot be loaded is
         /// shown as a text block holding the reason, so the host still displays something.
         /// </summary>
-        public static object Load(Uri source)
+        internal static object Load(Uri source)
         {
             if (source == null)
             {
@@ -34,7 +34,7 @@ namespace FirstFloor.ModernUI.Windows
 namespace FirstFloor.ModernUI.Windows.Dialogs
 {
     /// <summary>The captions of the built-in dialog buttons.</summary>
-    public static class DialogButtonCaptions
+    internal static class DialogButtonCaptions
     {
         public const string Ok = "OK";
         public const string Cancel = "Cancel";

@@ -117,7 +117,8 @@ namespace Zeroconf
                     return record;
                 case DnsType.Txt:
                     record.Texts = new List<string>();
-                    for (int at = data; at < data + length; at += 1 + message[at])
+                    // Each string is a length byte and its text; one running past the record ends it.
+                    for (int at = data; at < data + length && at + 1 + message[at] <= data + length; at += 1 + message[at])
                     {
                         if (message[at] > 0)
                         {
