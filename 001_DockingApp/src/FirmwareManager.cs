@@ -16,7 +16,7 @@ using Sentry;
 
 namespace DockingApp
 {
-    class FirmwareManager
+    public class FirmwareManager
     {
         private DispatcherTimer timer = new DispatcherTimer() { Interval = TimeSpan.FromMilliseconds(100) };
 
@@ -185,6 +185,8 @@ namespace DockingApp
         private static string IniJson_StoreUrl= FirmwareManager.AppPath + @"\download\" + IniJson_FileName;
         private static string ReleaseNote_FileName = "ReleaseNote.json";
         private static string ReleaseNote_StoreUrl = FirmwareManager.AppPath + @"\download\" + ReleaseNote_FileName;
+        /// <summary>Base URL of the firmware service: registry value FirmwareServiceUrl (Common_Function), else the default.</summary>
+        private static string ServiceUrl => new Common.Common_Function().getRegistryValue("FirmwareServiceUrl") as string ?? "https://api.firmware-service.example/v1/api/";
         public static bool TryGetDownloadUrlfromAWS(AWSData.Request request, out string downloadUrl) { 
             try {
                 using (WebClient client = new WebClient())
@@ -194,7 +196,7 @@ namespace DockingApp
 
                     request.action = "getObject";
                     var model = JsonConvert.SerializeObject(request);
-                    var FWBinDataRespond = client.UploadString("https://api.firmware-service.example/v1/api/generateLink", model);
+                    var FWBinDataRespond = client.UploadString(ServiceUrl + "generateLink", model);
                     var response = JsonConvert.DeserializeObject< AWSData.Response>(FWBinDataRespond);
                     if(response.code == "200")
                     {
@@ -224,7 +226,7 @@ namespace DockingApp
                     client.Headers.Add("Authorization", "<api-authorization-key>");
 
                     var model = JsonConvert.SerializeObject(Request);
-                    var getversionRespond = client.UploadString("https://api.firmware-service.example/v1/api/get/version", model);
+                    var getversionRespond = client.UploadString(ServiceUrl + "get/version", model);
                     Response = JsonConvert.DeserializeObject<AWSData.Response>(getversionRespond);
                     if (Response.code == "200")
                     {

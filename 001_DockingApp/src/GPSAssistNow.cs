@@ -28,6 +28,8 @@ namespace DockingApp
         static string storeEPOPath = AppPath + @"\download\EPOdata" + @"\SYSTEM\EPO";
         const double dayOffset = 35;
         const double EPOdayOffset = 30;
+        /// <summary>Base URL of a download host: the registry value (Common_Function) if set, else the default.</summary>
+        static string HostUrl(string registryName, string defaultUrl) => new Common.Common_Function().getRegistryValue(registryName) as string ?? defaultUrl;
 
         /// <summary>
         /// Returns true only when a .ubx file named for the date 35 days ahead already exists. A
@@ -170,9 +172,7 @@ namespace DockingApp
                     {
                         // The ten files are numbered 1 to 10 and fetched in order on a thread-pool
                         // task.
-                        UriBuilder url = new UriBuilder();
-                        url.Scheme = "https";
-                        url.Host = "download.example";
+                        UriBuilder url = new UriBuilder(HostUrl("EPODataUrl", "https://download.example"));
 
                         for (int i = 1; i <= 10; i++)
                         {
@@ -223,7 +223,7 @@ namespace DockingApp
         /// </summary>
         public static async Task<bool> gpsAssistUpdate()
         {
-                string url = "https://offline-live1.services.u-blox.com/GetOfflineData.ashx?token=YOUR_ASSISTNOW_TOKEN;gnss=gps;alm=gps;period=5;resolution=1";
+                string url = HostUrl("AssistNowUrl", "https://offline-live1.services.u-blox.com") + "/GetOfflineData.ashx?token=YOUR_ASSISTNOW_TOKEN;gnss=gps;alm=gps;period=5;resolution=1";
 
                 if (global_var.NetWorkStatus)
                 {

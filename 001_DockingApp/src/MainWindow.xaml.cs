@@ -54,7 +54,7 @@ namespace DockingApp
             global_var.GA4tracker = new GoogleTracker_GA4();
             global_var.Gtracker = new GoogleTracker();
             DatabaseMethod.migrationDataBase();
-            Task.Run(() => FirmwareManager.AWSdataDownloadConfirm());
+            Task.Run(() => { FirmwareManager.AWSdataDownloadConfirm(); FirmwareManager.ParseReleaseNoteIniData(); });
             new ServiceFinder();
 
             USBCamera.USBEventWatcher();

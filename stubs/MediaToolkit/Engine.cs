@@ -27,13 +27,21 @@ namespace MediaToolkit
             };
         }
 
-        /// <summary>Writes the frame at options.Seek (the start if unset) as an image to outputFile.</summary>
+        /// <summary>
+        /// Writes the frame at options.Seek (the start if unset) as an image to outputFile. A seek
+        /// past the last frame writes nothing, which ffmpeg does not count as failure: it throws here.
+        /// </summary>
         public void GetThumbnail(MediaFile inputFile, MediaFile outputFile, ConversionOptions options)
         {
             TimeSpan seek = options?.Seek ?? TimeSpan.Zero;
             string arguments = "-ss " + seek.TotalSeconds.ToString("0.000", CultureInfo.InvariantCulture)
                 + " -i " + Quote(inputFile.Filename) + " -frames:v 1 -y " + Quote(outputFile.Filename);
+            File.Delete(outputFile.Filename);
             Run("ffmpeg", "-nostdin -hide_banner " + arguments);
+            if (!File.Exists(outputFile.Filename))
+            {
+                throw new InvalidOperationException("ffmpeg wrote no frame at " + seek + " of " + inputFile.Filename);
+            }
         }
 
         /// <summary>Runs ffmpeg with the given command-line arguments.</summary>

@@ -1595,10 +1595,9 @@ namespace DockingApp.Pages.FileManager
             // The name has one-second resolution, so two snapshots taken in the same second share
             // a path.
             getSnapshotName = getSnapshotTime.ToString("yyyy_MMdd_HHmmss_Clip") + global_var.PHOTO_EXTENSION;
-            // The folder of the source file: the file name is cut off the end of the path. For
-            // example, "D:\cam\a.mp4" with FileName "a.mp4" gives "D:\cam\". The path must end
-            // with selectFileName.
-            getSnapshotStorePath = (selectFilePath.Substring(0, selectFilePath.Length - selectFileName.Length)) + getSnapshotName;
+            // The folder of the source file: the file's name with its extension is cut off the end
+            // of the path (FileName is kept without the extension), so "D:\cam\a.mp4" gives "D:\cam\".
+            getSnapshotStorePath = (selectFilePath.Substring(0, selectFilePath.Length - Path.GetFileName(selectFilePath).Length)) + getSnapshotName;
             MediaToolkit.Model.MediaFile SourceMediaFile = new MediaToolkit.Model.MediaFile { Filename = selectFilePath };
             MediaToolkit.Model.MediaFile outputMediaFile = new MediaToolkit.Model.MediaFile { Filename = getSnapshotStorePath };
             // Snapshot
@@ -1738,7 +1737,7 @@ namespace DockingApp.Pages.FileManager
                 clipVideoName = clipVideoTime.ToString("yyyy_MMdd_HHmmss_Clip") + global_var.VIDEO_MP4_EXTENSION;
             }
 
-            clipVideoStorePath = (selectFilePath.Substring(0, selectFilePath.Length - selectFileName.Length)) + clipVideoName;
+            clipVideoStorePath = (selectFilePath.Substring(0, selectFilePath.Length - Path.GetFileName(selectFilePath).Length)) + clipVideoName;
             MediaToolkit.Model.MediaFile SourceMediaFile = new MediaToolkit.Model.MediaFile { Filename = selectFilePath };
             MediaToolkit.Model.MediaFile outputMediaFile = new MediaToolkit.Model.MediaFile { Filename = clipVideoStorePath };
             PlayingTimeSpan clipTime = new PlayingTimeSpan();
