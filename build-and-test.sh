@@ -8,7 +8,7 @@ dotnet build DockingApp.sln
 run=()
 [ -f stubs/dock/run.sh ] && run=(bash stubs/dock/run.sh)
 set +e
-"${run[@]}" dotnet test DockingApp.sln --no-build 2>&1 | tee /tmp/dockingapp-test.log
+"${run[@]}" dotnet test DockingApp.sln --no-build -m:1 2>&1 | tee /tmp/dockingapp-test.log
 rc=${PIPESTATUS[0]}
 set -e
 # One closing line with the totals of all test assemblies.

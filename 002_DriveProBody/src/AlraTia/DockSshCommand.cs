@@ -1003,9 +1003,7 @@ namespace DriveProBody.AlraTia
                     {
                         return false;
                     }
-                    // int.Parse runs on the raw command output. Any extra text such as "receive
-                    // data 3\n" makes it throw, which the catch turns into false.
-                    param = (int.Parse(ret[1].ToString()));
+                    param = int.Parse(AlraTia.ParseResponse(ret[1].ToString()));
                     return true;
                 }
             }
@@ -1649,8 +1647,8 @@ namespace DriveProBody.AlraTia
         /// <summary>
         /// Reads the lock state. The reply must contain the UUID to count as valid. "receive data
         /// 0" means unlocked; any other valid reply means locked. The result is also written to
-        /// cameraInfo.islock. Returns false when the command is not supported or the reply is
-        /// unrecognised.
+        /// cameraInfo.islock. Returns true only for unlocked; false when locked, when the command
+        /// is not supported or the reply is unrecognised.
         /// </summary>
         internal static bool checkDiskUnlockStatus(string UUID, DPD6N docking, Camera dpbInfo, string realPathOnDock, SshClient sshClient = null)
         {
@@ -1678,12 +1676,12 @@ namespace DriveProBody.AlraTia
                 {
                     if ((obj[1].ToString()).Contains("receive data 0"))
                     {
-                        diskStatus = false;
+                        diskStatus = true;
                         dpbInfo.cameraInfo.islock = false;
                     }
                     else
                     {
-                        diskStatus = true;
+                        diskStatus = false;
                         dpbInfo.cameraInfo.islock = true;
                     }
                 }

@@ -113,7 +113,7 @@ namespace DockingApp.Pages.DockingConnect
         /// </summary>
         async Task<bool> SetTeamGroupNumber(int number)
         {
-            bool bRt = false;
+            bool bRt = true;
             EnumSettings DPBItem = EnumSettings.BLE_TRIGGER_HOST;
             string key = "DPB_" + DPBItem;
             int channel = 0;
@@ -299,7 +299,7 @@ namespace DockingApp.Pages.DockingConnect
 
         public async void FirmwareUpgrade()
         {
-            _ = deviceInfo.IsUpgrading;
+            deviceInfo.FirmwareUpgrade();
         }
 
         private delegate void FWUpgardeDelegate();
