@@ -715,7 +715,9 @@ namespace DockingApp.BackUpProc
 		private static long GetFolderSize(string folder)
 		{
 			// Folder size comes from the COM FileSystemObject, whose Size covers the folder and
-			// all its subfolders.
+			// all its subfolders. Mono has no COM activation: there the same total is summed file by file.
+			if (Type.GetType("Mono.Runtime") != null)
+				return new DirectoryInfo(folder).GetFiles("*", SearchOption.AllDirectories).Sum(f => f.Length);
 			Type FSO = Type.GetTypeFromProgID("Scripting.FileSystemObject");
 			object FSOObject = Activator.CreateInstance(FSO);
 			object objFolder = FSO.InvokeMember("GetFolder", BindingFlags.InvokeMethod, null, FSOObject, new object[] { folder });

@@ -4812,7 +4812,7 @@ namespace DriveProBody.AlraTia
                     }
 
                     // ret[1] is the output string, so the integer cases never match and the
-                    // default always gives NONE.
+                    // default always gives None.
                     switch (ret[1])
                     {
                         case 0:
