@@ -1,10 +1,13 @@
 #!/bin/bash
 # Builds the USB-camera stand-ins for the Mono test run and puts them next to DriveProBody.dll
 # in the test output directory(ies) given as arguments (default: every tests/**/bin/** directory
-# that holds DriveProBody.Tests.dll, else tests/DriveProBody.Tests/bin/Debug/net48):
+# that holds DriveProBody.Tests.dll or DockingApp.Tests.dll, else tests/DriveProBody.Tests/bin/Debug/net48):
 #   libNvUSB_x64.so         the camera + vendor USB DLL stand-in (nvusb_standin.c, gcc)
 #   System.Management.dll   WMI stand-in with the framework identity (no PnP devices)
-#   NAudio.dll              NAudio 1.10 stand-in (no wave-in / Core Audio devices)
+#   NAudio.dll              NAudio 1.10 stand-in (no wave-in / Core Audio devices); the real one
+#                           throws DllNotFoundException (winmm) out of every camera scan under Mono.
+#                           The program's own NAudio uses (WebCamTool, VoiceRecorder) are not in it:
+#                           no test reaches them (WPF pages).
 # Run it after `dotnet build` (which copies the real NAudio.dll) and before `dotnet test --no-build`.
 # The product build is untouched: only the given test output directories get these files.
 set -e
@@ -13,7 +16,7 @@ root="$(cd "$here/../.." && pwd)"
 
 outs=("$@")
 if [ ${#outs[@]} -eq 0 ]; then
-  while IFS= read -r d; do outs+=("$d"); done < <(find "$root/tests" -path '*/bin/*' -name DriveProBody.Tests.dll -printf '%h\n' 2>/dev/null | sort -u)
+  while IFS= read -r d; do outs+=("$d"); done < <(find "$root/tests" -path '*/bin/*' \( -name DriveProBody.Tests.dll -o -name DockingApp.Tests.dll \) -printf '%h\n' 2>/dev/null | sort -u)
   [ ${#outs[@]} -eq 0 ] && outs=("$root/tests/DriveProBody.Tests/bin/Debug/net48")
 fi
 
