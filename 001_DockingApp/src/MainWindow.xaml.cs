@@ -54,6 +54,8 @@ namespace DockingApp
             global_var.GA4tracker = new GoogleTracker_GA4();
             global_var.Gtracker = new GoogleTracker();
             DatabaseMethod.migrationDataBase();
+            global_var.totalOwnerQueryItemList.AddRange(DatabaseMethod.getOwner().Select(name => new ComboBoxQueryItem { ItemName = name }));
+            global_var.totalCategoryQueryItemList.AddRange(DatabaseMethod.getCategory().Select(name => new ComboBoxQueryItem { ItemName = name }));
             Task.Run(() => { FirmwareManager.AWSdataDownloadConfirm(); FirmwareManager.ParseReleaseNoteIniData(); });
             new ServiceFinder();
 

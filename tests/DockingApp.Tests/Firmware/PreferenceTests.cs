@@ -17,7 +17,7 @@ namespace DockingApp.Tests.Firmware
     [Collection(ProgramState.Name)]
     public class PreferenceTests : IDisposable
     {
-        private const string TaskName = "Northwind DrivePro Body ToolBox";   // Preference.xaml.cs:265
+        private const string TaskName = "DockingAppStartupTest";   // the handler (Preference.xaml.cs:161) passes the program's own name
         private readonly Common.Common_Function common = new Common.Common_Function();
         private readonly SavedRegistryValues savedApp = new SavedRegistryValues(ProgramState.AppKey,
             "UserLanguage", "AutoBackUp", "BackupAndFormat", "DataEncrypt", "BackupFolderType", "BackupPath",
