@@ -38,17 +38,18 @@ namespace DockingApp
                 if (common.getRegistryValue(preference.Key) == null)
                     common.setRegistryValue(preference.Key, preference.Value);
             }
-            global_var.AutoBackUp = common.getRegistryValue(Constants_.AutoBackUp).ToString() == "1";
-            global_var.BackupAndFormat = common.getRegistryValue(Constants_.BackupAndFormat).ToString() == "1";
-            global_var.DataEncrypt = common.getRegistryValue(Constants_.DataEncrypt).ToString() == "1";
-            global_var.AutoSyncTime = common.getRegistryValue(Constants_.AutoSyncTime).ToString() == "1";
-            global_var.UseDefaultPwd = common.getRegistryValue(Constants_.UseDefaultPwd).ToString() == "1";
-            global_var.PlateDetect = bool.Parse(common.getRegistryValue(Constants_.PlateDetect).ToString());
-            global_var.backupFolderType = common.getRegistryValue(Constants_.BackupFolderType).ToString();
-            global_var.BackupPath = common.getRegistryValue(Constants_.BackUpPath).ToString();
-            global_var.UserLanguage = common.getRegistryValue(Constants_.UserLanguage).ToString();
+            string Read(string name) => common.getRegistryValue(name).ToString();
+            global_var.AutoBackUp = Read(Constants_.AutoBackUp) == "1";
+            global_var.BackupAndFormat = Read(Constants_.BackupAndFormat) == "1";
+            global_var.DataEncrypt = Read(Constants_.DataEncrypt) == "1";
+            global_var.AutoSyncTime = Read(Constants_.AutoSyncTime) == "1";
+            global_var.UseDefaultPwd = Read(Constants_.UseDefaultPwd) == "1";
+            global_var.PlateDetect = bool.Parse(Read(Constants_.PlateDetect));
+            global_var.backupFolderType = Read(Constants_.BackupFolderType);
+            global_var.BackupPath = Read(Constants_.BackUpPath);
+            global_var.UserLanguage = Read(Constants_.UserLanguage);
             CulturesHelper.ChangeCulture(new CultureInfo(global_var.UserLanguage));
-            if (common.getRegistryValue("MinimizeOnStartup").ToString() == "1")
+            if (Read("MinimizeOnStartup") == "1")
                 WindowState = WindowState.Minimized;
 
             global_var.GA4tracker = new GoogleTracker_GA4();

@@ -12,7 +12,7 @@ namespace DockingApp.Tests.Firmware
     /// <summary>
     /// Preferences: the pages' handlers (WPF) make these Common_Function and global_var calls; the
     /// tests make the same calls and then read the values back the way the MainWindow constructor
-    /// does at start-up (MainWindow.xaml.cs:41-50, WPF as well).
+    /// does at start-up (MainWindow.xaml.cs:41-51, WPF as well).
     /// </summary>
     [Collection(ProgramState.Name)]
     public class PreferenceTests : IDisposable
@@ -69,7 +69,7 @@ namespace DockingApp.Tests.Firmware
             using (var neutral = new ResourceSet(exe.GetManifestResourceStream("DockingApp.Resources.Resources.resources")))
                 Assert.Equal("Version:", neutral.GetString("strVersion"));
 
-            // Start-up: MainWindow.xaml.cs:49-50.
+            // Start-up: MainWindow.xaml.cs:50-51.
             Assert.Equal("de-DE", common.getRegistryValue(StartupName("UserLanguage")).ToString());
         }
 
@@ -119,7 +119,7 @@ namespace DockingApp.Tests.Firmware
             common.setRegistryValue("DefaultPassword", 1);
             common.setRegistryValue("PlateDetect", true);
 
-            // MainWindow.xaml.cs:41-48.
+            // MainWindow.xaml.cs:41-49.
             Assert.False(common.getRegistryValue(StartupName("AutoBackUp")).ToString() == "1");
             Assert.True(common.getRegistryValue(StartupName("BackupAndFormat")).ToString() == "1");
             Assert.True(common.getRegistryValue(StartupName("DataEncrypt")).ToString() == "1");
