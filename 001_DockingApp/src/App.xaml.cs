@@ -100,8 +100,9 @@ namespace DockingApp
         {
             SentrySdk.Init(o =>
             {
-                // Tells which project in Sentry to send events to:
-                o.Dsn = "<sentry-dsn>";
+                // Tells which project in Sentry to send events to: registry value SentryDsn; unset,
+                // the empty DSN leaves the SDK switched off.
+                o.Dsn = new Common.Common_Function().getRegistryValue("SentryDsn") as string ?? string.Empty;
                 // When configuring for the first time, to see what the SDK is doing:
                 o.Debug = true;
                 o.AttachStacktrace = true;

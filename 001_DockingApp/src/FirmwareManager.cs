@@ -160,7 +160,7 @@ namespace DockingApp
         public static string curUID = string.Empty;
         public static string curDiskLetter = string.Empty;
         public static string curInstanceID = string.Empty;
-        public static string binPassword = "<firmware-archive-password>";
+        public static string binPassword = "ZIP_PASSWORD_PLACEHOLDER";   // the same archive password the library unpacks with
         public class IniData
         {
             public Dictionary<string, VersionInfo> device { get; set; }

@@ -57,7 +57,7 @@ namespace DockingApp
             DatabaseMethod.migrationDataBase();
             global_var.totalOwnerQueryItemList.AddRange(DatabaseMethod.getOwner().Select(name => new ComboBoxQueryItem { ItemName = name }));
             global_var.totalCategoryQueryItemList.AddRange(DatabaseMethod.getCategory().Select(name => new ComboBoxQueryItem { ItemName = name }));
-            Task.Run(() => { FirmwareManager.AWSdataDownloadConfirm(); FirmwareManager.ParseReleaseNoteIniData(); });
+            Task.Run(() => { FirmwareManager.GetAWSIniData(); FirmwareManager.AWSdataDownloadConfirm(); FirmwareManager.ParseReleaseNoteIniData(); });
             new ServiceFinder();
 
             USBCamera.USBEventWatcher();
@@ -108,7 +108,7 @@ namespace DockingApp
             if (global_var.refreshIsShow)
                 return;
             global_var.refreshIsShow = true;
-            if (new RefreshDialog { Owner = this }.ShowDialog() == true)
+            if (new RefreshDialog { Title = DockingApp.Resources.Resources.strRefresh, Owner = this }.ShowDialog() == true)
             {
                 global_var.resetAllDockingList = true;
                 Helper.ConnectAllDockingStations();
@@ -120,7 +120,6 @@ namespace DockingApp
         {
             var webCamTool = new WebCamTool(USBCamera.CamerasList.FirstOrDefault());
             var dialog = new ModernDialog { Title = DockingApp.Resources.Resources.strWebCam, Content = webCamTool, Owner = this };
-            dialog.Buttons = new[] { webCamTool.CloseButton };
             webCamTool.CloseButton.Click += (s, args) => dialog.Close();
             dialog.Closed += (s, args) => webCamTool.Dispose();
             dialog.ShowDialog();

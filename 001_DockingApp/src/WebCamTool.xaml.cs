@@ -87,6 +87,8 @@ namespace DockingApp
             bInitial = true;
 
             DpbInfo = dpbInfo;
+            // Back on the webcam-mode panel, the camera test starts again as after a selection.
+            BtnStartWebCamTest.Click += (s, e) => Run();
         }
         #endregion
 
@@ -189,6 +191,8 @@ namespace DockingApp
 
         private void DeviceCombo_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
+            if (DeviceCombo.SelectedItem != null)
+                Run();
         }
 
         /// <summary>
@@ -485,7 +489,7 @@ namespace DockingApp
 
         private void BtnPreviousTest_Click(object sender, RoutedEventArgs e)
         {
-
+            BtnFinishMicrophoneTest_Click(sender, e);
         }
 
         /// <summary>Release camera and switch to webcam mode page</summary>

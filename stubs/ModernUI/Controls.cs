@@ -247,12 +247,22 @@ namespace FirstFloor.ModernUI.Windows.Controls
         }
     }
 
-    /// <summary>A content control that shows the page its Source names (or any Content set directly).</summary>
+    /// <summary>
+    /// A content control that shows the page its Source names (or any Content set directly). The
+    /// page is loaded after the setter, on the dispatcher, and kept for its Uri.
+    /// </summary>
     public class ModernFrame : ContentControl
     {
         public static readonly DependencyProperty SourceProperty = DependencyProperty.Register(
             nameof(Source), typeof(Uri), typeof(ModernFrame),
-            new PropertyMetadata(null, (d, e) => ((ModernFrame)d).Content = ContentLoader.Load((Uri)e.NewValue)));
+            new PropertyMetadata(null, (d, e) => ((ModernFrame)d).OnSourceChanged()));
+
+        private readonly PageCache pages = new PageCache();
+
+        private void OnSourceChanged()
+        {
+            pages.ShowLater(this, () => Source, page => Content = page);
+        }
 
         public Uri Source
         {
@@ -279,7 +289,8 @@ namespace FirstFloor.ModernUI.Windows.Controls
 
     /// <summary>
     /// Its Links as a row (Layout Tab) or a column (Layout List) beside the page of SelectedSource.
-    /// Choosing a link sets SelectedSource; each change loads that page and raises SelectedSourceChanged.
+    /// Choosing a link sets SelectedSource; each change raises SelectedSourceChanged and shows that
+    /// page, loaded after the setter on the dispatcher and kept for its Uri.
     /// </summary>
     public class ModernTab : Control
     {
@@ -299,6 +310,8 @@ namespace FirstFloor.ModernUI.Windows.Controls
             "Page", typeof(object), typeof(ModernTab));
 
         private const string LinksPart = "PART_Links";
+
+        private readonly PageCache pages = new PageCache();
 
         public ModernTab()
         {
@@ -335,7 +348,7 @@ namespace FirstFloor.ModernUI.Windows.Controls
         /// <summary>No source (e.g. the selected link was removed) shows no page and raises no event.</summary>
         private void OnSelectedSourceChanged(Uri source)
         {
-            SetValue(PageProperty, ContentLoader.Load(source));
+            pages.ShowLater(this, () => SelectedSource, page => SetValue(PageProperty, page));
             if (source != null)
             {
                 SelectedSourceChanged?.Invoke(this, new SourceEventArgs(source));

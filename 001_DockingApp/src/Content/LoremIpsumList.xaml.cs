@@ -59,9 +59,8 @@ namespace DockingApp.Content
             LoremIpsumList.CoverTabControl = ChangeTabCoverState;
 
             //改為移除指向他們的連結
-            ModernTabControl.Links.Remove(this.FileLink);
-            // FileLink and VideoLink keep their named fields, so the colour code below still sets
-            // them after they leave the tab list.
+            // VideoLink keeps its named field, so the colour code below still sets it after it
+            // leaves the tab list.
             ModernTabControl.Links.Remove(this.VideoLink);
         }
         public delegate void UpdateBackUp_ProgressBarUI_Delegate(string str);

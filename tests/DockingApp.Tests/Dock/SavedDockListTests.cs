@@ -8,6 +8,7 @@ using Xunit;
 namespace DockingApp.Tests.Dock
 {
     /// <summary>The saved dock list (Helper.cs) that the Status page loads and reconnects at start.</summary>
+    [Collection(Firmware.ProgramState.Name)]   // not while another test uses the stand-in dock
     public class SavedDockListTests
     {
         [Fact]

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
+using DriveProBody.Tests.Dock;
 using FirmwareServiceStandIn;
 using Xunit;
 
@@ -18,7 +19,7 @@ namespace DockingApp.Tests.Firmware
     public class FirmwareTests : IDisposable
     {
         private const string Model = "DB5031";          // zip name FWDB5031.zip (DPBCommand.dicFWZipFileName)
-        private static readonly string[] DownloadFiles = { @"\download\FWDB5031.zip", @"\download\ini.json", @"\download\ReleaseNote.json" };
+        private static readonly string[] DownloadFiles = { @"\download\FWDB5031.zip", @"\download\FWDPB60A.zip", @"\download\ini.json", @"\download\ReleaseNote.json" };
 
         private readonly string serviceFolder = ProgramState.NewTempFolder();
         private readonly SavedRegistryValues savedRegistry = new SavedRegistryValues(ProgramState.AppKey, "FirmwareServiceUrl");
@@ -64,12 +65,12 @@ namespace DockingApp.Tests.Firmware
                 Directory.Delete(ProgramState.AppFile(@"\download\"));
         }
 
-        private static void MakeZip(string path, string password, string content)
+        private static void MakeZip(string path, string password, string content, string entry = "firmware.bin")
         {
             using (var zip = new Ionic.Zip.ZipFile())
             {
                 zip.Password = password;
-                zip.AddEntry("firmware.bin", content);
+                zip.AddEntry(entry, System.Text.Encoding.ASCII.GetBytes(content));
                 zip.Save(path);
             }
         }
@@ -122,6 +123,60 @@ namespace DockingApp.Tests.Firmware
             FirmwareManager.GetAWSIniData();
             Assert.Equal("1.4.0", FirmwareManager.ModelFWDataDic[Model].version);
             Assert.Equal(latest.checksum, FirmwareManager.ModelFWDataDic[Model].checksum);
+        }
+
+        /// <summary>
+        /// Tools → firmware upgrade (NewFWUpgrade's worker) on the docked camera of the stand-in
+        /// dock: the zip the service publishes is downloaded, passes IsCompressFileGood, and the same
+        /// zip is unpacked to the dock's share and flashed by UpgradeFWByZip.
+        /// </summary>
+        [DockFact]
+        public void ADownloadedFirmwareZipPassesTheCheckAndUpgradesTheDockedCamera()
+        {
+            MakeZip(Path.Combine(serviceFolder, "FWDPB60A.zip"), FirmwareManager.binPassword, "version=1.3.07\nimage\n", "FWDPB60A.bin");
+            File.WriteAllText(Path.Combine(serviceFolder, "versions.json"), "{\"DPB60A\":{\"version\":\"1.3.07\",\"file\":\"FWDPB60A.zip\"}}");
+            DockStandIn.Fresh();
+            DockStandIn.MapFwShare();
+            try
+            {
+                DriveProBody.AlraTia.Camera camera = DockStandIn.Cam();
+                FirmwareManager.CameraModelList.Add(camera.Model);
+                FirmwareManager.GetAWSIniData();
+                Assert.True(FirmwareManager.UpdateVersionCompare(FirmwareManager.ModelFWDataDic["DPB60A"].version, camera.Version));
+
+                Assert.True(FirmwareManager.IsCompressFileGood(camera));
+                Assert.True(camera.UpgradeFWByZip(FirmwareManager.GetFirmwareZipPath(camera.Model)));
+
+                Assert.Equal("1.3.07", DockStandIn.ReadCam("fw"));
+                Assert.Equal("1.3.07", DockStandIn.Cam().Version);
+            }
+            finally
+            {
+                DockStandIn.UnmapFwShare();
+                DriveProBody.AlraTia.AlraTia.DisConnect(DockStandIn.IP);
+            }
+        }
+
+        /// <summary>
+        /// At start (MainWindow) the saved list is read first and then checked against the service,
+        /// so a firmware published after the last check replaces the saved version and zip.
+        /// </summary>
+        [Fact]
+        public void AtStartANewerFirmwareReplacesTheSavedOne()
+        {
+            FirmwareManager.CameraModelList.Add(Model);
+            FirmwareManager.GetAWSIniData();
+            MakeZip(Path.Combine(serviceFolder, "FWDB5031.zip"), FirmwareManager.binPassword, "firmware image 1.5.0");
+            File.WriteAllText(Path.Combine(serviceFolder, "versions.json"), "{\"DB5031\":{\"version\":\"1.5.0\",\"file\":\"FWDB5031.zip\"}}");
+            FirmwareManager.CameraModelList.Clear();
+            FirmwareManager.ModelFWDataDic = new Dictionary<string, FirmwareManager.VersionInfo>();
+
+            FirmwareManager.GetAWSIniData();
+            FirmwareManager.AWSdataDownloadConfirm();
+
+            Assert.Equal("1.5.0", FirmwareManager.ModelFWDataDic[Model].version);
+            Assert.Equal(Md5(Path.Combine(serviceFolder, "FWDB5031.zip")), Md5(ProgramState.AppFile(@"\download\FWDB5031.zip")));
+            Assert.Contains("\"1.5.0\"", File.ReadAllText(ProgramState.AppFile(@"\download\ini.json")));
         }
 
         /// <summary>A second check downloads nothing when the local files already have the service's checksums.</summary>

@@ -195,28 +195,21 @@ namespace DriveProBody.Tests.Dock
             Assert.Equal("Cam-01", Cam().UserLabel);
         }
 
+        /// <summary>
+        /// Forgot password (ForgotPassword.ForgotPasswordFlow): a reset-all of a locked camera, which
+        /// keeps its password as "12345678"; the library then removes it, so the camera ends unlocked.
+        /// </summary>
         [DockFact]
-        public void AFirmwareZipUpgradesTheDockedCamera()
+        public void ResettingAllALockedCameraLeavesItUnlocked()
         {
-            Fresh();
-            MapFwShare();
-            string zip = Path.Combine(Path.GetTempPath(), "dock-fw-" + Guid.NewGuid() + ".zip");
-            try
-            {
-                using (var z = new Ionic.Zip.ZipFile())
-                {
-                    z.Password = ZipPassword;
-                    z.AddEntry("FWDPB60A.bin", System.Text.Encoding.ASCII.GetBytes("version=1.3.07\nimage\n"));
-                    z.Save(zip);
-                }
+            Fresh(cameraPassword: "forgotten-pw");
+            Assert.True(Cam().IsLock);
 
-                Assert.True(Cam().UpgradeFWByZip(zip));
+            Assert.True(Cam().ResetToFactory());
 
-                Assert.Equal("1.3.07", ReadCam("fw"));
-                Assert.Equal("1.3.07", Cam().Version);
-                Assert.False(File.Exists(DockPath("mnt/sda1/FWDPB60A.bin")));
-            }
-            finally { File.Delete(zip); UnmapFwShare(); }
+            Assert.Null(ReadCam("pw"));
+            Assert.False(Cam().IsLock);
+            Assert.Empty(Directory.GetFileSystemEntries(DockPath("mnt/sda1")));
         }
 
         [DockFact]
