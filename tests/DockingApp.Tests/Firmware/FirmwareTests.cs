@@ -149,6 +149,7 @@ namespace DockingApp.Tests.Firmware
 
                 Assert.Equal("1.3.07", DockStandIn.ReadCam("fw"));
                 Assert.Equal("1.3.07", DockStandIn.Cam().Version);
+                Assert.False(File.Exists(DockStandIn.DockPath("mnt/sda1/FWDPB60A.bin")));
             }
             finally
             {
