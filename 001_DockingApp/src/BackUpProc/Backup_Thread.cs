@@ -67,12 +67,15 @@ namespace DockingApp.BackUpProc
 
 		public static bool RemoveDeviceInfo(string macAddress)
 		{
-			if (macAddressToDeviceInfo.ContainsKey(macAddress))
+			lock (lockerForDeviceDic)
 			{
-				macAddressToDeviceInfo.Remove(macAddress);
-				return true;
+				if (macAddressToDeviceInfo.ContainsKey(macAddress))
+				{
+					macAddressToDeviceInfo.Remove(macAddress);
+					return true;
+				}
+				return false;
 			}
-			return false;
 		}
 
 		/// <summary>
@@ -99,9 +102,12 @@ namespace DockingApp.BackUpProc
 					case BackupProcStatus.BackUpProc_DestinationNotFound:
 					// Devices not yet copying are taken out of the queue and stopped at once.
 					case BackupProcStatus.BackUpProc_Wait:
-						if (global_var.deviceWaitingList.Contains(macAddress))
+						lock (lockerForDeviceList)
 						{
-							global_var.deviceWaitingList.Remove(macAddress);
+							if (global_var.deviceWaitingList.Contains(macAddress))
+							{
+								global_var.deviceWaitingList.Remove(macAddress);
+							}
 						}
 						temp.Status = BackupProcStatus.BackUpProc_Stop;
 						currentStatus = BackupProcStatus.BackUpProc_Stop;
@@ -127,29 +133,41 @@ namespace DockingApp.BackUpProc
 		{
 			int bufferSize = 1024 * 1024;  //Defind max buffer size 1MB
 			FileStream fsOut = new FileStream(outputFilePath, FileMode.OpenOrCreate, FileAccess.Write, FileShare.ReadWrite);
-			FileStream fsInput = new FileStream(inputFilePath, FileMode.Open, FileAccess.Read);
-			// Sizing the output to the source length up front makes a full disk fail before any
-			// data is written; with this length and a full write, any older file of the same name
-			// is fully overwritten.
-			fsOut.SetLength(fsInput.Length);
-			int bytesRead = -1;
-			byte[] bytes = new byte[bufferSize];
-			while ((bytesRead = fsInput.Read(bytes, 0, bufferSize)) > 0)
+			FileStream fsInput = null;
+			try
 			{
-				// Cancellation is checked once per 1 MB chunk; on cancel the partly written output
-				// is deleted so no truncated copy remains.
-				if (deviceInfo.cancellationTokenSource.IsCancellationRequested)
+				fsInput = new FileStream(inputFilePath, FileMode.Open, FileAccess.Read);
+				// Sizing the output to the source length up front makes a full disk fail before any
+				// data is written; with this length and a full write, any older file of the same name
+				// is fully overwritten.
+				fsOut.SetLength(fsInput.Length);
+				int bytesRead = -1;
+				byte[] bytes = new byte[bufferSize];
+				while ((bytesRead = fsInput.Read(bytes, 0, bufferSize)) > 0)
+				{
+					// Cancellation is checked once per 1 MB chunk; on cancel the partly written output
+					// is deleted so no truncated copy remains.
+					if (deviceInfo.cancellationTokenSource.IsCancellationRequested)
+					{
+						fsInput.Close();
+						fsOut.Close();
+						File.Delete(outputFilePath);
+						return false;
+					}
+					fsOut.Write(bytes, 0, bytesRead);
+				}
+				fsInput.Close();
+				fsOut.Close();
+				return true;
+			}
+			finally
+			{
+				if (fsInput != null)
 				{
 					fsInput.Close();
-					fsOut.Close();
-					File.Delete(outputFilePath);
-					return false;
 				}
-				fsOut.Write(bytes, 0, bytesRead);
+				fsOut.Close();
 			}
-			fsInput.Close();
-			fsOut.Close();
-			return true;
 		}
 
 		public static BackupProcStatus ThreadBackupInit(string Modelname, ref ThreadProcessData threadProcessData)
@@ -330,7 +348,10 @@ namespace DockingApp.BackUpProc
 							dic.TotalCapacity += GetFolderSize(AUDIO_FOLDER_PATH);
 						}
 
-						global_var.deviceWaitingList.Add(macAddress);
+						lock (lockerForDeviceList)
+						{
+							global_var.deviceWaitingList.Add(macAddress);
+						}
 						return BackupProcStatus.BackUpProc_Wait;
 					}
 					else
@@ -453,6 +474,9 @@ namespace DockingApp.BackUpProc
 							case BackupProcStatus.BackUpProc_DoWork:
 								deviceInfo.ThreadPoolStatus = BackupThreadPoolStatus.BackupThreadWaitLine;
 								return BackupThreadPoolStatus.BackupThreadWaitLine;
+							case BackupProcStatus.BackUpProc_Stop:
+								deviceInfo.ThreadPoolStatus = BackupThreadPoolStatus.BackupThreadStop;
+								return BackupThreadPoolStatus.BackupThreadStop;
 							default:
 								break;
 						}
@@ -574,11 +598,13 @@ namespace DockingApp.BackUpProc
 								DateTime backUpDate = DateTime.Now;
 
 								// A false return means cancellation: the partial file is already
-								// deleted, and the next loop pass sees the request and marks the
-								// device stopped.
+								// deleted, and the device is marked stopped here.
 								if (!Copy(fileInfo.FullName, destinationFullName, backupDeviceInfo))
 								{
-									continue;
+									backupDeviceInfo.Status = BackupProcStatus.BackUpProc_Stop;
+									backupDeviceInfo.ThreadPoolStatus = BackupThreadPoolStatus.BackupThreadStop;
+									backupStaus = BackupThreadPoolStatus.BackupThreadStop;
+									return false;
 								}
 
 								backupDeviceInfo.CompleteFileNum += 1;
