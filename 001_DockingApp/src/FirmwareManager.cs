@@ -816,8 +816,9 @@ namespace DockingApp
                         return true;
                 }
 
-                if (caculateVer(dpbInfo.cameraInfo.version) == 0)
+                if (caculateVer(dpbInfo.cameraInfo.version) < MinVersion)
                 {
+                    return false;
                 }
 
                 return true;
