@@ -557,6 +557,7 @@ namespace DockingApp
         private void RefreshSelectedBorder()
         {
             DPD6N docking = DockCombo.SelectedItem as DPD6N;
+            if (docking == null) return;
             // FindIndex gives -1 when the selected camera is not on this dock, so no port is
             // highlighted.
             int targetIdx = Array.FindIndex(docking.DPBs, x => x.cameraInfo.uuid == global_var.selectCamera.cameraInfo.uuid);
@@ -580,8 +581,8 @@ namespace DockingApp
             var camera = global_var.selectCamera.cameraInfo;
             while (true)
             {
-                // If cancellation was requested elsewhere, the method returns without cancelling
-                // again.
+                // If cancellation was requested elsewhere, the method returns. When the backup
+                // stops it returns without cancelling, so the caller sees this task finish first.
                 if (cts.IsCancellationRequested == true)
                 {
                     return;
@@ -594,7 +595,6 @@ namespace DockingApp
                 // the backup stops.
                 await Task.Delay(500);
             }
-            cts.Cancel();
         }
     }
 }
