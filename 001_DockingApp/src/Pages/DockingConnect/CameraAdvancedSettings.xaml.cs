@@ -352,7 +352,7 @@ namespace DockingApp.Pages.DockingConnect
         {
             Regex Symbols = new Regex("[~!@#$%^&*()=+\\[\\]{}'\";:/?.,><`|！·￥…—（）\\-、；：。，》《\\\\]");
             Regex otherChar = new Regex(@"[^A-Za-z0-9 ]");
-            Regex otherCharRussian = new Regex(@"[^A-Za-z0-9_]");
+            Regex otherCharRussian = new Regex(@"[^A-Za-z0-9_А-Яа-яЁё]");
 
             //防止中文、天城文等输入法空格输入       \p{Zs}能匹配所有的unicode空格
             Regex CheckChinese = new Regex(@"\s|\p{Zs}");
