@@ -263,6 +263,7 @@ namespace DockingApp.Pages.DockingConnect
             set { dvcNum = value; }
         }
         private bool isUpgrading;
+        private bool upgradeRequested;
         private bool isSetting;
 
         public bool IsUpgrading
@@ -591,14 +592,15 @@ namespace DockingApp.Pages.DockingConnect
                 {
                     // The camera object is fetched again from the dock that matches IPAddress,
                     // then by UUID, and the lock state is read from that fresh object. If no
-                    // camera with this UUID is found, networkCamera becomes null and the tile
-                    // keeps its old lock state.
+                    // camera with this UUID is found, networkCamera keeps its previous object and
+                    // the tile keeps its old lock state.
                     DPD6N tempDpd6n = DriveProBody.AlraTia.AlraTia.DPD6Ns.Find(x => x.DockInfo.DockingIP == this.IPAddress);
                     if (tempDpd6n != null)
                     {
-                        this.networkCamera = tempDpd6n.DPBs.FirstOrDefault(dpb => (dpb.UUID == this.UUID));
-                        if (this.networkCamera != null)
+                        Camera foundCamera = tempDpd6n.DPBs.FirstOrDefault(dpb => (dpb.UUID == this.UUID));
+                        if (foundCamera != null)
                         {
+                            this.networkCamera = foundCamera;
                             DeviceUnlockedStatus = networkCamera.diskStatus;
                         }
                     }
@@ -622,12 +624,20 @@ namespace DockingApp.Pages.DockingConnect
             else
             {
                 // An upgrade already in progress is not started again.
-                if (this.IsUpgrading) { return; }
-                // LANUpgrade blocks for up to three minutes on Join, so it runs off the UI thread.
-                await Task.Factory.StartNew(() =>
+                if (this.IsUpgrading || this.upgradeRequested) { return; }
+                this.upgradeRequested = true;
+                try
                 {
-                    LANUpgrade();
-                });
+                    // LANUpgrade blocks for up to three minutes on Join, so it runs off the UI thread.
+                    await Task.Factory.StartNew(() =>
+                    {
+                        LANUpgrade();
+                    });
+                }
+                finally
+                {
+                    this.upgradeRequested = false;
+                }
             }
         }
 
