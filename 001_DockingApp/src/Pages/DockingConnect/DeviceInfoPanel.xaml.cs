@@ -230,6 +230,7 @@ namespace DockingApp.Pages.DockingConnect
             // only appears when no camera has a newer firmware available.
             if (IsNeedUpdate == false)
             {
+                DPBUpgrade.IsEnabled = true;
                 ModernDialog dialog = GeneralDialog.ShowStateDialog(DockingApp.Resources.Resources.strUpgrade, GeneralDialog.ResultStatus.Warning, DockingApp.Resources.Resources.MsgNoNeedUpdate);
                 dialog.ShowDialog();
                 return;
@@ -238,8 +239,8 @@ namespace DockingApp.Pages.DockingConnect
             /* if have any unsupport update message */
             if (notLockCount > 0)
             {
-                // The button is enabled again only when some cameras were held back, so the user
-                // can retry once they are unlocked or done backing up.
+                // The button is enabled again when some cameras were held back, so the user can
+                // retry once they are unlocked or done backing up.
                 DPBUpgrade.IsEnabled = true;
                 string msg = string.Empty;
                 // Every skipped camera raises lockCount or backupCount, so whenever notLockCount
