@@ -600,7 +600,15 @@ namespace DockingApp.Pages.DockingConnect
                 if (IsUpgrading)
                     return;
 
-                await Task.Factory.StartNew(() => LANUpgrade());
+                IsUpgrading = true;
+                try
+                {
+                    await Task.Factory.StartNew(() => LANUpgrade());
+                }
+                finally
+                {
+                    IsUpgrading = false;
+                }
             }
         }
 
