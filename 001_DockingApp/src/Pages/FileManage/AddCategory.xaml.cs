@@ -334,9 +334,9 @@ namespace DockingApp.Pages.FileManage
                 while (DB_Result.Read())
                 {
                     string originCategory = DB_Result["CATEGORY"].ToString();
-                    // Every row here contains the old name, so a value of equal length is exactly
-                    // that one category and the field becomes empty.
-                    if (originCategory.Length == SelectItemCategory.Length)
+                    // A value equal to the old name is exactly that one category and the field
+                    // becomes empty.
+                    if (originCategory == SelectItemCategory)
                     {
                         originCategory = "";
                     }
@@ -346,7 +346,11 @@ namespace DockingApp.Pages.FileManage
                         // at the end drops the separator before it; anywhere else it drops the
                         // separator after it. With "Work" (length 4) at index 10 of a 14-character
                         // value, 10 + 4 = 14, so Remove(8, 6) runs; at index 0 it is Remove(0, 6).
-                        int index = originCategory.IndexOf(SelectItemCategory);
+                        int index = FindCategoryIndex(originCategory, SelectItemCategory);
+                        if (index < 0)
+                        {
+                            continue;
+                        }
                         if (index + SelectItemCategory.Length == originCategory.Length)
                         {
                             originCategory = originCategory.Remove(index - 2, SelectItemCategory.Length + 2);
@@ -531,6 +535,12 @@ namespace DockingApp.Pages.FileManage
 
             string newItemCategory = ModifyName.Text;
 
+            if (newItemCategory == "" || Regex.IsMatch(newItemCategory, @"[\\/:*?""<>|]"))
+            {
+                ModifyName.Focus();
+                ModifyName.SelectAll();
+                return false;
+            }
             if (allCategory.Items.Contains(ModifyName.Text) == true)
             {
                 DialogText dialog1 = new();
@@ -581,16 +591,21 @@ namespace DockingApp.Pages.FileManage
                 while (DB_Result.Read())
                 {
                     string originCategory = DB_Result["CATEGORY"].ToString();
-                    // Containment plus equal length means the stored value is the old name alone.
-                    if (originCategory.Length == selectItemCategory.Length)
+                    // A stored value equal to the old name is that name alone.
+                    if (originCategory == selectItemCategory)
                     {
                         originCategory = newItemCategory;
                     }
                     else
                     {
-                        // Replace changes every occurrence in the joined value. "A, Work" renamed
-                        // to "Job" becomes "A, Job".
-                        originCategory = originCategory.Replace(selectItemCategory, newItemCategory);
+                        // Only the entry equal to the old name is changed in the joined value.
+                        // "A, Work" renamed to "Job" becomes "A, Job".
+                        int index = FindCategoryIndex(originCategory, selectItemCategory);
+                        if (index < 0)
+                        {
+                            continue;
+                        }
+                        originCategory = originCategory.Remove(index, selectItemCategory.Length).Insert(index, newItemCategory);
                     }
                     modifiedCategoryList.Add(originCategory);
 
@@ -697,6 +712,20 @@ namespace DockingApp.Pages.FileManage
                 BtnModify.IsEnabled = false;
                 BtnModify.Foreground = new SolidColorBrush(Cl);
             }
+        }
+        internal static int FindCategoryIndex(string joined, string name)
+        {
+            string[] parts = joined.Split(new[] { ", " }, StringSplitOptions.None);
+            int pos = 0;
+            foreach (string part in parts)
+            {
+                if (part == name)
+                {
+                    return pos;
+                }
+                pos += part.Length + 2;
+            }
+            return -1;
         }
         private static string EscapeSqlText(string value)
         {
