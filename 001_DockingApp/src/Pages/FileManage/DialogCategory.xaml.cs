@@ -144,6 +144,12 @@ namespace DockingApp.Pages.FileManage
 
             String newCate = this.CateBox.Text;
 
+            if (newCate == "" || !isCategoryNameValid)
+            {
+                this.CateBox.Focus();
+                return false;
+            }
+
             // Renaming to the unchanged name also hits this, since the old name is still in Items.
             if (allCategory.Items.Contains(this.CateBox.Text))
             {
@@ -184,20 +190,25 @@ namespace DockingApp.Pages.FileManage
             //update RecTable
             update_sqlcmd = "SELECT * FROM " + global_var.DATA_TABLE +
             " WHERE CATEGORY LIKE '%" + EscapeSql(oldCategory) + "%';";
-            // LIKE '%old%' matches any CATEGORY containing the old name. An equal-length match is
-            // the old name itself and is replaced whole. Otherwise every occurrence is replaced,
-            // e.g. old "A", new "B": "xAy" becomes "xBy".
+            // LIKE '%old%' matches any CATEGORY containing the old name. A value equal to the old
+            // name is replaced whole. Otherwise only the entry equal to the old name is replaced,
+            // e.g. old "A", new "B": "A, AB" becomes "B, AB".
             SQLiteDataReader sqlite_datareader = DB.SQLiteCmdResultData(global_var.DB_Name, update_sqlcmd);
             while (sqlite_datareader.Read())
             {
                 string fusionCate = sqlite_datareader["CATEGORY"].ToString();
-                if (fusionCate.Length == oldCategory.Length)
+                if (fusionCate == oldCategory)
                 {
                     fusionCate = newCate;
                 }
                 else
                 {
-                    fusionCate = fusionCate.Replace(oldCategory, newCate);
+                    int index = AddCategory.FindCategoryIndex(fusionCate, oldCategory);
+                    if (index < 0)
+                    {
+                        continue;
+                    }
+                    fusionCate = fusionCate.Remove(index, oldCategory.Length).Insert(index, newCate);
                 }
                 searchData_category.Add(fusionCate);
                 searchData_camera.Add(sqlite_datareader["CAMERA"].ToString());
@@ -267,6 +278,10 @@ namespace DockingApp.Pages.FileManage
             {
                 CateBox.BorderBrush = Brushes.Red;
                 isCategoryNameValid = false;
+            }
+            else
+            {
+                isCategoryNameValid = true;
             }
 
         }
