@@ -127,6 +127,33 @@ namespace DockingApp.Pages.FileManage
             string modifyOwnerName = OwnerBox.Text;
             Console.WriteLine("selectItemOwner = {0}, modifyOwnerName = {1}", selectItemOwner, modifyOwnerName);
 
+            if (!isOwnerNameValid)
+            {
+                return true;
+            }
+            if (modifyOwnerName == "")
+            {
+                DialogText msg = new DialogText();
+                msg.MsgText.Text = DockingApp.Resources.Resources.Msg_OwnerEmpty;
+                ModernDialog dialogWarning = new ModernDialog
+                {
+                    Title = DockingApp.Resources.Resources.strOwner,
+                    Content = msg,
+                    SizeToContent = SizeToContent.WidthAndHeight
+                };
+
+                Button confirmButton = new Button
+                {
+                    Content = DockingApp.Resources.Resources.strConfirm,
+                    Style = new Style(typeof(Button), this.FindResource("PawButton") as Style),
+                };
+                dialogWarning.Buttons = new Button[] { confirmButton };
+                confirmButton.Click += (ss, ee) => { dialogWarning.Close(); };
+                dialogWarning.Owner = Window.GetWindow(this);
+                dialogWarning.ShowDialog();
+                return false;
+            }
+
             // Renaming to the unchanged name is also rejected, because the old name is still in
             // the list.
             if (allOwner.Items.Contains(OwnerBox.Text))
@@ -246,6 +273,10 @@ namespace DockingApp.Pages.FileManage
             {
                 OwnerBox.BorderBrush = Brushes.Red;
                 isOwnerNameValid = false;
+            }
+            else
+            {
+                isOwnerNameValid = true;
             }
         }
 
