@@ -63,6 +63,7 @@ namespace DockingApp.Pages.FileManage
         private LibVLCSharp.Shared.LibVLC _libVLC;
         private LibVLCSharp.Shared.MediaPlayer _mediaPlayer;
         private bool isFullScreenPlayVideo;
+        private bool isExportFailed;
 
         public static bool RefreshUI
         {
@@ -759,6 +760,7 @@ namespace DockingApp.Pages.FileManage
             if (removeRowFocusFlag)
             {
                 removeRowFocusFlag = false;
+                DG.IsEnabled = true;
                 return;
             }
 
@@ -3208,6 +3210,7 @@ namespace DockingApp.Pages.FileManage
             // DialogResult closes it. Files are copied one at a time on pool threads.
             dialog.Loaded += async (ss, ee) =>
             {
+                isExportFailed = false;
                 foreach (var item in DG.SelectedItems)
                 {
                     VideoInfoTable videoInfo = item as VideoInfoTable;
@@ -3241,10 +3244,10 @@ namespace DockingApp.Pages.FileManage
             ResultDialog.Title = DockingApp.Resources.Resources.str_ExportVideo;
 
             Pages.NewTools.MsgDialog msgDialogResult = new Pages.NewTools.MsgDialog();
-            msgDialogResult.setResultIcon(true);
+            msgDialogResult.setResultIcon(!isExportFailed);
             msgDialogResult.finishButton_Click();
 
-            msgDialogResult.MsgText.Text = DockingApp.Resources.Resources.strSuccess;
+            msgDialogResult.MsgText.Text = isExportFailed ? DockingApp.Resources.Resources.strFail : DockingApp.Resources.Resources.strSuccess;
 
             ResultDialog.Content = msgDialogResult;
             ResultDialog.SizeToContent = SizeToContent.WidthAndHeight;
@@ -3275,6 +3278,7 @@ namespace DockingApp.Pages.FileManage
             }
             catch (Exception ex)
             {
+                isExportFailed = true;
                 HandleException(ex);
                 string eInfo = ex.Message;
                 global_var.GA4tracker.trackEventAsync(
