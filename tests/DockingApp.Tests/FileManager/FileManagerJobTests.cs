@@ -249,6 +249,15 @@ namespace DockingApp.Tests.FileManager
             Assert.Equal(9, route.Latitude.Count);
             var expected = Enumerable.Repeat((25.0583, 121.5), 6).Concat(new[] { (25.0625, 121.5083), (25.0667, 121.5167) });
             Assert.Equal(expected, route.DrawnSegments().Single());
+
+            // A media box of size 0 runs to the end of the file; the walk ends there.
+            byte[] bytes = File.ReadAllBytes(url);
+            int mdat = Enumerable.Range(0, bytes.Length - 4).Last(i => bytes[i] == 'm' && bytes[i + 1] == 'd' && bytes[i + 2] == 'a' && bytes[i + 3] == 't');
+            Array.Clear(bytes, mdat - 4, 4);
+            File.WriteAllBytes(url, bytes);
+            var parse = System.Threading.Tasks.Task.Run(() => ParseRoute(new VideoInfoTable { URL = url, GPSLatitude = "", GPSLongitude = "" }));
+            Assert.True(parse.Wait(10000));
+            Assert.Equal(expected, parse.Result.DrawnSegments().Single());
         }
 
         [Fact]

@@ -145,7 +145,7 @@ namespace DockingApp.Pages.FileManage
                 }
                 else
                 {
-                    offset += length;
+                    offset += length == 0 ? fs.Length - offset : length;
                 }
 
                 if (offset >= fs.Length)
@@ -232,6 +232,22 @@ namespace DockingApp.Pages.FileManage
                 // Reversing back puts the zero bytes at 0-3 again. Otherwise the next size's upper
                 // half would hold this size's bytes.
                 Array.Reverse(lengthByte64);
+
+                if (length == 1)
+                {
+                    //[9-16]byte 存放的才是真正的长度 为 64位 大端
+                    Byte[] largeSizeByte = new Byte[8];
+                    fs.Seek(offset + 8, System.IO.SeekOrigin.Begin);
+                    for (int i = 0; i < 8; i++)
+                    {
+                        largeSizeByte[i] = Convert.ToByte(fs.ReadByte());
+                    }
+                    if (BitConverter.IsLittleEndian)
+                    {
+                        Array.Reverse(largeSizeByte);
+                    }
+                    length = BitConverter.ToInt64(largeSizeByte, 0);
+                }
 
 
                 fs.Seek(offset+4, System.IO.SeekOrigin.Begin);
@@ -360,7 +376,7 @@ namespace DockingApp.Pages.FileManage
                     }
                     else
                     {
-                        offset += length;
+                        offset += length == 0 ? fs.Length - offset : length;
                     }
                 }
                 if (offset >= fs.Length)
