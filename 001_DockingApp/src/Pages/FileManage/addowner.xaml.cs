@@ -55,6 +55,38 @@ namespace DockingApp.Pages.FileManage
             return value == null ? value : value.Replace("'", "''");
         }
 
+        /// <summary>
+        /// Returns the index of the first occurrence of owner in agentID that is not part of a
+        /// longer owner name from the list, or -1 when there is none.
+        /// </summary>
+        internal static int FindOwnerIndex(string agentID, string owner, ItemCollection owners)
+        {
+            int index = agentID.IndexOf(owner, StringComparison.Ordinal);
+            while (index >= 0)
+            {
+                bool insideOther = false;
+                foreach (object item in owners)
+                {
+                    string other = item.ToString();
+                    if (other.Length <= owner.Length)
+                        continue;
+                    int start = agentID.IndexOf(other, StringComparison.Ordinal);
+                    while (start >= 0 && !insideOther)
+                    {
+                        if (start <= index && index + owner.Length <= start + other.Length)
+                            insideOther = true;
+                        start = agentID.IndexOf(other, start + 1, StringComparison.Ordinal);
+                    }
+                    if (insideOther)
+                        break;
+                }
+                if (!insideOther)
+                    return index;
+                index = agentID.IndexOf(owner, index + 1, StringComparison.Ordinal);
+            }
+            return -1;
+        }
+
         private void BtnAdd_Click(object sender, RoutedEventArgs e)
         {
             allOwner.IsEnabled = false;
@@ -340,16 +372,18 @@ namespace DockingApp.Pages.FileManage
                 while (res_CTL.Read())
                 {
                     string newAgentID = res_CTL["AgentID"].ToString();
-                    // The LIKE query has already matched this row. So equal lengths mean the owner
-                    // is the whole AgentID, and the recording is left with no owner (an empty
+                    // When the AgentID is exactly this owner's name, the owner is the whole
+                    // AgentID, and the recording is left with no owner (an empty
                     // string).
-                    if (0 == newAgentID.Length - selectItemOwner.Length)
+                    if (newAgentID == selectItemOwner)
                     {
                         newAgentID = "";
                     }
                     else
                     {
-                        int index = newAgentID.IndexOf(selectItemOwner);
+                        int index = FindOwnerIndex(newAgentID, selectItemOwner, allOwner.Items);
+                        if (index < 0)
+                            continue;
                         if ((index + selectItemOwner.Length) == newAgentID.Length)
                         {
                             // When the owner is last in the list, the separator in front of it
@@ -362,8 +396,8 @@ namespace DockingApp.Pages.FileManage
                         {
                             // Otherwise the owner and the two characters after it are removed, so
                             // the next owner moves to its place. Example: an owner of length 3 at
-                            // index 0 gives Remove(0, 5). This relies on IndexOf finding the first
-                            // occurrence of the name.
+                            // index 0 gives Remove(0, 5). This relies on FindOwnerIndex finding the
+                            // first whole occurrence of the name.
                             newAgentID = newAgentID.Remove(index, selectItemOwner.Length + 2);
                         }
                     }
@@ -546,6 +580,13 @@ namespace DockingApp.Pages.FileManage
             string modifyOwnerName = ModifyName.Text;
             Console.WriteLine("selectItemOwner = {0}, modifyOwnerName = {1}", selectItemOwner, modifyOwnerName);
 
+            if (!isOwnerNameValid || modifyOwnerName == "")
+            {
+                ModifyName.Focus();
+                ModifyName.SelectAll();
+                return false;
+            }
+
             // A name already in the list is refused. This includes leaving the name unchanged,
             // which counts as a duplicate of itself.
             if (allOwner.Items.Contains(ModifyName.Text))
@@ -599,17 +640,20 @@ namespace DockingApp.Pages.FileManage
                 while (res_CTL.Read())
                 {
                     string newAgentID = res_CTL["AgentID"].ToString();
-                    // Same rule as in delete: equal lengths after a LIKE match mean the old owner
+                    // Same rule as in delete: an AgentID equal to the old name means the old owner
                     // is the only one, so the new name replaces the whole value.
-                    if (0 == newAgentID.Length - selectItemOwner.Length)
+                    if (newAgentID == selectItemOwner)
                     { // if old owner is the only owner
                         newAgentID = modifyOwnerName;
                     }
                     else
                     {
-                        // String.Replace changes every occurrence of the old name within the
-                        // AgentID, not only the first one.
-                        newAgentID = newAgentID.Replace(selectItemOwner, modifyOwnerName);
+                        // Only the first occurrence that is a whole owner name is replaced, so
+                        // owners whose names merely contain the old name keep theirs.
+                        int index = FindOwnerIndex(newAgentID, selectItemOwner, allOwner.Items);
+                        if (index < 0)
+                            continue;
+                        newAgentID = newAgentID.Remove(index, selectItemOwner.Length).Insert(index, modifyOwnerName);
                     }
 
                     deletedOwnerList.Add(newAgentID);
