@@ -456,7 +456,7 @@ namespace DockingApp.Pages.FileManager
                 // Only minutes and seconds are shown. A 1 h 5 min 30 s video reads 05:30.
                 totalVideoTimeText = (videoLength.Minutes).ToString("D2") + ":" + (videoLength.Seconds).ToString("D2");
                 // One timer tick per frame. At 30 fps the interval is 1000 / 30 ≈ 33.3 ms.
-                videoPlayTimer.Interval = TimeSpan.FromMilliseconds(1000 / vlcPlayer.MediaPlayer.Fps);
+                videoPlayTimer.Interval = vlcPlayer.MediaPlayer.Fps > 0 ? TimeSpan.FromMilliseconds(1000 / vlcPlayer.MediaPlayer.Fps) : _timerPlayerBar.Interval;
                 videoPlayTimer.Start();
             }
             else
@@ -1074,6 +1074,12 @@ namespace DockingApp.Pages.FileManager
 
                 while (vlcPlayer.MediaPlayer.State != LibVLCSharp.Shared.VLCState.Playing)
                 {
+                    if (vlcPlayer.MediaPlayer.State == LibVLCSharp.Shared.VLCState.Error)
+                    {
+                        videoPlayTimer.Stop();
+                        this.DisableButtons();
+                        return;
+                    }
                     System.Threading.Thread.Sleep(50);
                 }
 
@@ -1084,7 +1090,7 @@ namespace DockingApp.Pages.FileManager
                 vlcPlayer.MediaPlayer.Position = (float)(leftClipSlider.Value / videoTimeSlider.Maximum);
                 videoTimeSlider.SelectionStart = leftClipSlider.Value;
                 videoTimeSlider.SelectionEnd = rightClipSlider.Value;
-                videoPlayTimer.Interval = TimeSpan.FromMilliseconds(1000 / vlcPlayer.MediaPlayer.Fps);
+                videoPlayTimer.Interval = vlcPlayer.MediaPlayer.Fps > 0 ? TimeSpan.FromMilliseconds(1000 / vlcPlayer.MediaPlayer.Fps) : _timerPlayerBar.Interval;
                 separate_bar.Visibility = Visibility.Visible;
                 vlcPlayer.Visibility = Visibility.Visible;
 
@@ -1186,6 +1192,14 @@ namespace DockingApp.Pages.FileManager
                 do
                 {
                     flag = vlcPlayer.MediaPlayer.State == LibVLCSharp.Shared.VLCState.Playing;
+                    if (!flag)
+                    {
+                        if (vlcPlayer.MediaPlayer.State == LibVLCSharp.Shared.VLCState.Error)
+                        {
+                            return;
+                        }
+                        Thread.Sleep(50);
+                    }
                 }while (flag != true);
                 if (isVolumeMute == true)
                 {
