@@ -345,8 +345,8 @@ namespace DockingApp.Pages.NewSettings
                         settingWaitGrid.Visibility = Visibility.Visible;
                     }
                     // The device call runs on a worker thread so the UI stays responsive while the
-                    // wait overlay is shown. The overlay is hidden again only after the call
-                    // returns normally.
+                    // wait overlay is shown. The overlay is hidden again after the call returns or
+                    // fails.
                     await Task.Run(() =>
                     {
                         // The index passes through ushort before it becomes the enum value the
@@ -362,6 +362,10 @@ namespace DockingApp.Pages.NewSettings
             }
             catch (Exception exc)
             {
+                if (settingWaitGrid != null)
+                {
+                    settingWaitGrid.Visibility = Visibility.Collapsed;
+                }
                 string errorMessage = "Set DeviceTimeZone Exception\n" + exc.Message;
                 ErrorAttachmentLog[] attachments = new ErrorAttachmentLog[]
                 {
@@ -433,6 +437,10 @@ namespace DockingApp.Pages.NewSettings
                     }
                     catch (Exception exc)
                     {
+                        if (settingWaitGrid != null)
+                        {
+                            settingWaitGrid.Visibility = Visibility.Collapsed;
+                        }
                         string errorMessage = "Set DeviceSnapShot Exception\n" + exc.Message;
                         ErrorAttachmentLog[] attachments = new ErrorAttachmentLog[]
                           {
@@ -489,6 +497,10 @@ namespace DockingApp.Pages.NewSettings
                     }
                     catch (Exception exc)
                     {
+                        if (settingWaitGrid != null)
+                        {
+                            settingWaitGrid.Visibility = Visibility.Collapsed;
+                        }
                         string errorMessage = "Set DeviceSnapShot Exception\n" + exc.Message;
                         // Only this branch also sends an event to the older tracker.
                         global_var.Gtracker.trackEventAsync(TrackingClasses.Category.Exception, TrackingClasses.Action.Settings_SnapshotButton, global_var.selectCamera.Model);
@@ -542,6 +554,10 @@ namespace DockingApp.Pages.NewSettings
             }
             catch (Exception exc)
             {
+                if (settingWaitGrid != null)
+                {
+                    settingWaitGrid.Visibility = Visibility.Collapsed;
+                }
                 string errorMessage = "Set DeviceSampleRate Exception\n" + exc.Message;
                 ErrorAttachmentLog[] attachments = new ErrorAttachmentLog[]
                 {
@@ -598,6 +614,10 @@ namespace DockingApp.Pages.NewSettings
             }
             catch (Exception exc)
             {
+                if (settingWaitGrid != null)
+                {
+                    settingWaitGrid.Visibility = Visibility.Collapsed;
+                }
                 string errorMessage = "Set HWReset Exception\n" + exc.Message;
                 global_var.Gtracker.trackEventAsync(TrackingClasses.Category.Exception, TrackingClasses.Action.Settings_ResetUsingFunctionButtons + " "+((DriveProBody.DPBClass.IsEnableStatement)(ushort)value).ToString(), global_var.selectCamera.Model, null);
                 ErrorAttachmentLog[] attachments = new ErrorAttachmentLog[]
@@ -647,6 +667,10 @@ namespace DockingApp.Pages.NewSettings
             }
             catch (Exception exc)
             {
+                if (settingWaitGrid != null)
+                {
+                    settingWaitGrid.Visibility = Visibility.Collapsed;
+                }
                 string errorMessage = "Set DeviceIR Exception\n" + exc.Message;
                 ErrorAttachmentLog[] attachments = new ErrorAttachmentLog[]
                       {
@@ -758,6 +782,10 @@ namespace DockingApp.Pages.NewSettings
             }
             catch (Exception exc)
             {
+                if (settingWaitGrid != null)
+                {
+                    settingWaitGrid.Visibility = Visibility.Collapsed;
+                }
                 string errorMessage = "Set DeviceIR Exception\n" + exc.Message;
                 ErrorAttachmentLog[] attachments = new ErrorAttachmentLog[]
                       {
@@ -805,6 +833,10 @@ namespace DockingApp.Pages.NewSettings
             }
             catch (Exception exc)
             {
+                if (settingWaitGrid != null)
+                {
+                    settingWaitGrid.Visibility = Visibility.Collapsed;
+                }
                 string errorMessage = "Set DeviceIR Exception\n" + exc.Message;
                 ErrorAttachmentLog[] attachments = new ErrorAttachmentLog[]
                       {
@@ -825,28 +857,51 @@ namespace DockingApp.Pages.NewSettings
         private async void DeviceLightFreq_DropDownClosed(object sender, EventArgs e)
         {
             int value = DeviceLightFreq.SelectedIndex;
-            if (!isUpdate)
-                return;
-            if(global_var.selectCamera.settings.LIGHTFREQ != value)
+            try
             {
-                
-                if(settingWaitGrid != null)
+                if (!isUpdate)
+                    return;
+                if(global_var.selectCamera.settings.LIGHTFREQ != value)
                 {
-                    settingWaitGrid.Visibility = Visibility.Visible;
-                }
-                await Task.Run(() =>
-                {
-                    global_var.selectCamera.SetLightFrequency((DriveProBody.DPBClass.LIGHTFREQ)(ushort)value);
-                    // Recorded under VideoSettings, unlike the other options on this page.
-                    global_var.GA4tracker.trackEventAsync(new Dictionary<string, object>()
+                    
+                    if(settingWaitGrid != null)
                     {
-                        {EventParameter.LightFrequency, ((DriveProBody.DPBClass.LIGHTFREQ)(ushort)value).ToString()}
-                    }, EventName.VideoSettings, global_var.selectCamera.Model);
-                });
+                        settingWaitGrid.Visibility = Visibility.Visible;
+                    }
+                    await Task.Run(() =>
+                    {
+                        global_var.selectCamera.SetLightFrequency((DriveProBody.DPBClass.LIGHTFREQ)(ushort)value);
+                        // Recorded under VideoSettings, unlike the other options on this page.
+                        global_var.GA4tracker.trackEventAsync(new Dictionary<string, object>()
+                        {
+                            {EventParameter.LightFrequency, ((DriveProBody.DPBClass.LIGHTFREQ)(ushort)value).ToString()}
+                        }, EventName.VideoSettings, global_var.selectCamera.Model);
+                    });
+                    if (settingWaitGrid != null)
+                    {
+                        settingWaitGrid.Visibility = Visibility.Collapsed;
+                    }
+                }
+            }
+            catch (Exception exc)
+            {
                 if (settingWaitGrid != null)
                 {
                     settingWaitGrid.Visibility = Visibility.Collapsed;
                 }
+                string errorMessage = "Set DeviceLightFreq Exception\n" + exc.Message;
+                ErrorAttachmentLog[] attachments = new ErrorAttachmentLog[]
+                      {
+                        ErrorAttachmentLog.AttachmentWithText(errorMessage, "Info.txt"),
+                      };
+                Crashes.TrackError(exc, null, attachments);
+                SentrySdk.CaptureMessage(exc.Message, configureScope =>
+                {
+                    configureScope.Level = SentryLevel.Warning;
+                    byte[] utf8bytes = System.Text.Encoding.UTF8.GetBytes(errorMessage);
+                    configureScope.AddAttachment(utf8bytes, "Info.txt");
+
+                });
             }
         }
 
