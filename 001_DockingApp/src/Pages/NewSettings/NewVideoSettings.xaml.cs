@@ -1036,6 +1036,7 @@ namespace DockingApp.Pages.NewSettings
             }
             catch (Exception ex)
             {
+                ShowWaitGrid(false);
                 // The failure is reported to the GA tracker, App Center and Sentry, with the same
                 // text attached as "Info.txt".
                 global_var.Gtracker.trackEventAsync(TrackingClasses.Category.Exception, TrackingClasses.Action.Settings_DefaultRecordingMode + " " + ((DPBClass.RECORDINGMODE)value).ToString(), global_var.selectCamera.Model, null);
