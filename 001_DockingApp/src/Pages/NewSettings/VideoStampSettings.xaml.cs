@@ -217,6 +217,8 @@ namespace DockingApp.Pages.NewSettings
             catch (Exception ex)
             {
                 // The same text goes to App Center and to Sentry as an Info.txt attachment.
+                if (settingWaitGrid != null)
+                    settingWaitGrid.Visibility = Visibility.Collapsed;
                 string errorMessage = "Set DeviceTimeFormat Exception.\n" + ex.Message;
                 var attachment = ErrorAttachmentLog.AttachmentWithText(errorMessage, "Info.txt");
                 Crashes.TrackError(ex, null, attachment);
@@ -255,6 +257,8 @@ namespace DockingApp.Pages.NewSettings
             }
             catch (Exception ex)
             {
+                if (settingWaitGrid != null)
+                    settingWaitGrid.Visibility = Visibility.Collapsed;
                 string errorMessage = "Set DeviceDateFormat Exception.\n" + ex.Message;
                 var attachment = ErrorAttachmentLog.AttachmentWithText(errorMessage, "Info.txt");
                 Crashes.TrackError(ex, null, attachment);
@@ -277,11 +281,21 @@ namespace DockingApp.Pages.NewSettings
                 if (settingWaitGrid != null)
                     settingWaitGrid.Visibility = Visibility.Visible;
 
-                await Task.Run(() =>
+                try
                 {
-                    global_var.selectCamera.SetVideoStamp((IsEnableStatement)(ushort)value);
+                    await Task.Run(() =>
+                    {
+                        global_var.selectCamera.SetVideoStamp((IsEnableStatement)(ushort)value);
 
-                });
+                    });
+                }
+                catch (Exception ex)
+                {
+                    if (settingWaitGrid != null)
+                        settingWaitGrid.Visibility = Visibility.Collapsed;
+                    Crashes.TrackError(ex);
+                    return;
+                }
 
                 if (settingWaitGrid != null)
                     settingWaitGrid.Visibility = Visibility.Collapsed;
@@ -322,10 +336,20 @@ namespace DockingApp.Pages.NewSettings
                 if (settingWaitGrid != null)
                     settingWaitGrid.Visibility = Visibility.Visible;
 
-                await Task.Run(() =>
+                try
                 {
-                    global_var.selectCamera.SetWaterMark((IsEnableStatement)(ushort)value);
-                });
+                    await Task.Run(() =>
+                    {
+                        global_var.selectCamera.SetWaterMark((IsEnableStatement)(ushort)value);
+                    });
+                }
+                catch (Exception ex)
+                {
+                    if (settingWaitGrid != null)
+                        settingWaitGrid.Visibility = Visibility.Collapsed;
+                    Crashes.TrackError(ex);
+                    return;
+                }
 
                 if (settingWaitGrid != null)
                     settingWaitGrid.Visibility = Visibility.Collapsed;
