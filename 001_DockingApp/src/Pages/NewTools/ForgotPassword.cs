@@ -26,6 +26,7 @@ namespace DockingApp.Pages.NewTools
                 ModernDialog dialog = new ModernDialog();
                 MsgDialog msgDialog = new MsgDialog();
                 bool isFastFormatAvailable = false;
+                bool resetRunning = false;
 
                 Grid txtGrid = new Grid();
                 ModernButtonCheckBox quickformatCheckBox = new ModernButtonCheckBox()
@@ -73,10 +74,19 @@ namespace DockingApp.Pages.NewTools
                     dialog.Close();
                 };
 
+                dialog.Closing += (s, e) =>
+                {
+                    if (resetRunning)
+                    {
+                        e.Cancel = true;
+                    }
+                };
+
                 btn_OK.Click += async (object ss, RoutedEventArgs ee) =>
                 {
                     // Hiding and disabling both buttons keeps a second OK or a Cancel from firing
                     // while the reset is still running.
+                    resetRunning = true;
                     btn_OK.IsEnabled = false;
                     btn_OK.Visibility = Visibility.Hidden;
                     btn_Cancel.IsEnabled = false;
@@ -108,6 +118,7 @@ namespace DockingApp.Pages.NewTools
                     // Keeps the wait message on screen for at least one second before the dialog
                     // closes.
                     await Task.Delay(1000);
+                    resetRunning = false;
 
                     dialog.Close();
                 };
