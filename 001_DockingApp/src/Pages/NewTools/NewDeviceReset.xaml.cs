@@ -186,6 +186,7 @@ namespace DockingApp.Pages.NewTools
                     // Cancel sets false and leaves here before any reset dialog is shown.
                     if (dialogPWDcheck.DialogResult.Value != true)
                     {
+                        DockingApp.NewTools.Executing = false;
                         return;
                     }
                 }
