@@ -29,8 +29,8 @@ namespace DockingApp.Pages.ReleaseNote
                 return;
             }
 
-            // The language is checked against the first entry only, yet every entry is then read
-            // with it. Each entry therefore needs that language, or "en-US" after the fallback.
+            // The language is checked against the first entry, and each entry is then read with it.
+            // An entry lacking that language falls back to "en-US", or shows no notes.
             // The list must not be empty.
             FirmwareReleaseNoteInfo info = DPBinfos[0];
 
@@ -56,7 +56,8 @@ namespace DockingApp.Pages.ReleaseNote
                 // ["A","B"] give "\n1. A\n2. B\n".
                 releaseNoteUnit.releaseContent.Text += "\n";
 
-                List<string> notes = i_info.note[lang];
+                List<string> notes = i_info.note.ContainsKey(lang) ? i_info.note[lang]
+                    : i_info.note.ContainsKey("en-US") ? i_info.note["en-US"] : new List<string>();
 
                 for (int j = 0; j < notes.Count; j++)
                 {
