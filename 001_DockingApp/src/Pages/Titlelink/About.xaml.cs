@@ -55,12 +55,13 @@ namespace DockingApp.Pages.Titlelink
                 isUpgrade = false;
             else if (curToolVer != webToolBoxVersion)
             {
-                // Version text must hold only digits and dots, or Parse throws. Dots are removed
-                // and three-digit results are scaled: "2.1.5" becomes 215, then 2150.
-                int cv = Int32.Parse(curToolVer.Replace(".",string.Empty));
+                // Version text must hold only digits and dots, or Parse throws. A two-part version
+                // gets ".0" added, dots are removed and three-digit results are scaled: "2.1.5"
+                // becomes 215, then 2150.
+                int cv = Int32.Parse((curToolVer.Count(c => c == '.') == 1 ? curToolVer + ".0" : curToolVer).Replace(".",string.Empty));
                 if (cv < 1000)
                     cv *= 10;
-                int wv = Int32.Parse(webToolBoxVersion.Replace(".", string.Empty));
+                int wv = Int32.Parse((webToolBoxVersion.Count(c => c == '.') == 1 ? webToolBoxVersion + ".0" : webToolBoxVersion).Replace(".", string.Empty));
                 if (wv < 1000)
                     wv *= 10;
                 if (wv > cv) 
