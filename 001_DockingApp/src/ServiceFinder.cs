@@ -10,8 +10,8 @@ namespace DockingApp
     public class ServiceFinder
     {
         /// <summary>
-        /// A static list shared by all finders. It is cleared at the start of each enumeration, so
-        /// a reader may see a partial list.
+        /// A static list shared by all finders. It is replaced with a new, complete list when
+        /// each enumeration finishes.
         /// </summary>
         public static List<NetworkServiceMessage> mDNS_List = new List<NetworkServiceMessage>();
         public class NetworkServiceMessage
@@ -34,7 +34,7 @@ namespace DockingApp
 
         async public static Task EnumerateAllServicesFromAllHosts()
         {
-            mDNS_List.Clear();
+            var services = new List<NetworkServiceMessage>();
             // Only HTTP services are queried.
             IReadOnlyList<IZeroconfHost> resultNS = await ZeroconfResolver.ResolveAsync("_http._tcp.local.");
             foreach (var host in resultNS)
@@ -56,15 +56,23 @@ namespace DockingApp
                         }
                     }
                 }
-                mDNS_List.Add(mDNS_Service);
+                services.Add(mDNS_Service);
             }
+            mDNS_List = services;
         }
 
         private void OnTimedEvent(Object source, ElapsedEventArgs e)
         {
             Thread WorkerThread = new Thread(async () =>
             {
-                await EnumerateAllServicesFromAllHosts();
+                try
+                {
+                    await EnumerateAllServicesFromAllHosts();
+                }
+                catch (Exception)
+                {
+                    // The previous list is kept when resolution fails.
+                }
             });
             WorkerThread.IsBackground = true;
             WorkerThread.Start();
