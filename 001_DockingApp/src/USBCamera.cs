@@ -719,6 +719,11 @@ namespace DockingApp
                 dpb.SetBackupStatus(dpbInfo.status.BackupLEDStatus);
                 BackupRetVal = Backup_Thread.ThreadBackup(threadProcessData);
             }
+            catch (Exception ex)
+            {
+                Crashes.TrackError(ex);
+                SentrySdk.CaptureException(ex);
+            }
             finally
             {
                 global_var.S.Release();    // Release the lock.
