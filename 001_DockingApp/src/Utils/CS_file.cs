@@ -88,14 +88,14 @@ namespace DockingApp.Utils
             StringBuilder temp = new StringBuilder(1024 - 1);
             // A missing key returns the "" default, so an absent key and an empty value look the
             // same.
-            GetPrivateProfileString(Section, Key, "", temp, 1024 * 2, this.path);
+            GetPrivateProfileString(Section, Key, "", temp, temp.Capacity, this.path);
             return temp.ToString();
         }
 
         public string IniReadValue(string Section, string Key, string inipath)
         {
             StringBuilder temp = new StringBuilder(1024 - 1);
-            GetPrivateProfileString(Section, Key, "", temp, 1024 * 2, inipath);
+            GetPrivateProfileString(Section, Key, "", temp, temp.Capacity, inipath);
             return temp.ToString();
         }
         /// <summary>
@@ -117,7 +117,7 @@ namespace DockingApp.Utils
                 int bytesReturned = GetPrivateProfileSection(section, ptr, 1024 * 256, this.path);
                 for (int i = 0; i < bytesReturned - 1; i++)
                 {
-                    result.Append((char)Marshal.ReadByte((IntPtr)((uint)ptr + i)));
+                    result.Append((char)Marshal.ReadByte(ptr, i));
                 }
             }
             finally
@@ -153,7 +153,7 @@ namespace DockingApp.Utils
             string[] sectionNames;
             int length;
             uint maxBuffer = MaxSectionSize;
-            IntPtr pReturnedString = Marshal.AllocCoTaskMem((int)maxBuffer);
+            IntPtr pReturnedString = Marshal.AllocCoTaskMem((int)maxBuffer * Marshal.SystemDefaultCharSize);
 
             try
             {
@@ -172,7 +172,7 @@ namespace DockingApp.Utils
             string[] sectionNames;
             int length;
             uint maxBuffer = MaxSectionSize;
-            IntPtr pReturnedString = Marshal.AllocCoTaskMem((int)maxBuffer);
+            IntPtr pReturnedString = Marshal.AllocCoTaskMem((int)maxBuffer * Marshal.SystemDefaultCharSize);
 
             try
             {
@@ -195,7 +195,7 @@ namespace DockingApp.Utils
             string[] keyNames;
             int length;
 
-            IntPtr pReturnedString = Marshal.AllocCoTaskMem(MaxSectionSize);
+            IntPtr pReturnedString = Marshal.AllocCoTaskMem(MaxSectionSize * Marshal.SystemDefaultCharSize);
 
             try
             {
@@ -229,7 +229,7 @@ namespace DockingApp.Utils
             string[] keyNames;
             int length;
 
-            IntPtr pReturnedString = Marshal.AllocCoTaskMem(MaxSectionSize);
+            IntPtr pReturnedString = Marshal.AllocCoTaskMem(MaxSectionSize * Marshal.SystemDefaultCharSize);
 
             try
             {
@@ -266,7 +266,7 @@ namespace DockingApp.Utils
             string[] keyNames;
             int length;
 
-            IntPtr pReturnedString = Marshal.AllocCoTaskMem(MaxSectionSize);
+            IntPtr pReturnedString = Marshal.AllocCoTaskMem(MaxSectionSize * Marshal.SystemDefaultCharSize);
 
             try
             {
