@@ -453,6 +453,10 @@ namespace DockingApp
             {
                 return;
             }
+            if (videoSource != null && videoSource.IsRunning)
+            {
+                return;
+            }
             videoSource = new VideoCaptureDevice(USBCamera.selectCamera.MonikerString);
             videoSource.NewFrame += new NewFrameEventHandler(videoSource_NewFrame);
             videoSource.Start();
