@@ -60,10 +60,13 @@ namespace DriveProBody.AlraTia
         //連線準備 踏板幾個底座就幾個 使用Key 為 底座IP
         public static bool Connect(string IP)
         {
-            if (DPD6Ns.FirstOrDefault(x => x.DockInfo.DockingIP == IP) != null)
-            { 
-                //已經在底座登入列表裡
-                return false;
+            lock (dpd6NsLock)
+            {
+                if (DPD6Ns.FirstOrDefault(x => x.DockInfo.DockingIP == IP) != null)
+                { 
+                    //已經在底座登入列表裡
+                    return false;
+                }
             }
 
             string host = IP;
@@ -105,7 +108,15 @@ namespace DriveProBody.AlraTia
                     DockSshCommand.getDockDateTime(docking);
                     DockSshCommand.getDockTimeZone(docking);
                     DockSshCommand.getDockAutoNTP(docking);
-                    DPD6Ns.Add(docking);
+                    lock (dpd6NsLock)
+                    {
+                        if (DPD6Ns.FirstOrDefault(x => x.DockInfo.DockingIP == IP) != null)
+                        {
+                            //已經在底座登入列表裡
+                            return false;
+                        }
+                        DPD6Ns.Add(docking);
+                    }
 
                     return true;
                 }
@@ -1413,6 +1424,8 @@ namespace DriveProBody.AlraTia
             if (docking != null)
             {
                 docking.isBusy = true;
+                try
+                {
                 lock (docking.ConnectLock)
                 {
                     using (SshClient tmpclient = new SshClient(docking.connectionInfo))
@@ -1446,7 +1459,11 @@ namespace DriveProBody.AlraTia
                         GetDeviceSettingsCmd(docking);
                     }
                 }
-                docking.isBusy = false;
+                }
+                finally
+                {
+                    docking.isBusy = false;
+                }
             }
         }
         #endregion
@@ -1472,6 +1489,7 @@ namespace DriveProBody.AlraTia
                         }
                     }
                         
+                    docking.sshClient = tmpclient;
                     DockSshCommand.getDockServerIP(docking);
                     DockSshCommand.getDockName(docking);
                     DockSshCommand.getIPConfig(docking);
