@@ -1601,8 +1601,8 @@ namespace DriveProBody
                 Dictionary<string, int> dicCmdObj;
                 bool result = false;
                 char[] pwchar;
-                // Each character becomes one byte. Convert.ToByte throws OverflowException for
-                // characters above 255, so only 8-bit characters can be checked.
+                // Each character becomes one byte. A character above 255 makes the check fail,
+                // so only 8-bit characters can be checked.
                 int len = Password.Length;
                 byte[] pwn = new byte[len];
                 byte[] state = new byte[len];
@@ -1619,6 +1619,7 @@ namespace DriveProBody
                     for (int i = 0; i < pwchar.Length; i++)
                     {
                         state[i] = (byte)(0);
+                        if (pwchar[i] > 255) return false;
                         pwn[i] = Convert.ToByte(pwchar[i]);
                     }
 
@@ -1667,8 +1668,9 @@ namespace DriveProBody
                 DeviceObject DPBInfo;
                 Dictionary<string, int> dicCmdObj;
                 int pwlen = NewPassword.Length;
-                // New passwords need at least 8 characters. A null NewPassword throws here.
-                if (pwlen < 8) return false;
+                // New passwords need at least 8 characters, each of 8 bits. A null NewPassword
+                // throws here.
+                if (pwlen < 8 || NewPassword.Any(c => c > 255)) return false;
                 char[] pwchar = new char[pwlen];
                 byte[] pwn = new byte[pwlen];
                 int[] state = new int[50];
@@ -1731,8 +1733,9 @@ namespace DriveProBody
                 DeviceObject DPBInfo;
                 Dictionary<string, int> dicCmdObj;
 
-                // Passwords shorter than 8 characters are rejected without contacting the device.
-                if (pwlen < 8)
+                // Passwords shorter than 8 characters, or with a character above 255, are rejected
+                // without contacting the device.
+                if (pwlen < 8 || NewPassword.Any(c => c > 255))
                     return false;
                 pwchar = new char[pwlen];
                 pwn = new byte[pwlen];
@@ -2623,14 +2626,14 @@ namespace DriveProBody
                             {
                                 try
                                 {
-                                    ByteArrayToFile(to, sourcefile);
+                                    result &= ByteArrayToFile(to, sourcefile);
                                 }
                                 catch { result = false; }
                             }
                             finally
                             {
-                                // Runs even when the write threw. The existence check then decides
-                                // the outcome. The pauses give the drive time before the storage
+                                // Runs even when the write failed. The write result and the existence
+                                // check decide the outcome. The pauses give the drive time before the storage
                                 // is hidden and the upgrade starts.
                                 result &= System.IO.File.Exists(to);
                                 Thread.Sleep(1000);
@@ -2725,9 +2728,9 @@ namespace DriveProBody
                     {
                         if ((result &= unLockReadOnly(UUID, password)))
                         {
-                            // DecompressFileWithPwd swallows its own exceptions, so a failed
-                            // extraction does not change result.
-                            DecompressFileWithPwd(from, to);
+                            // A failed extraction sets result to false, so the upgrade is
+                            // skipped.
+                            try { DecompressFileWithPwd(from, to); } catch { result = false; }
                             result &= showStorage(UUID, password, false);
                             if (result)
                             {
@@ -2744,7 +2747,7 @@ namespace DriveProBody
                     }
                     else
                     {
-                        DecompressFileWithPwd(from, to);
+                        try { DecompressFileWithPwd(from, to); } catch { result = false; }
                         if (result)
                         {
                             if (DPBInfo.isOldDPB10)
@@ -2765,8 +2768,8 @@ namespace DriveProBody
             
             /// <summary>
             /// Extracts every entry under path, overwriting existing files. Entries whose full path
-            /// falls outside path are skipped. Any exception ends the extraction without being
-            /// reported.
+            /// falls outside path are skipped. Any exception ends the extraction and is passed on
+            /// to the caller.
             /// </summary>
             internal void DecompressFileWithPwd(string filepath, string path)
             {
@@ -2795,7 +2798,7 @@ namespace DriveProBody
                 catch (Exception e)
                 {
                     e.StackTrace.ToString();
-                    return;
+                    throw;
                 }
 
                

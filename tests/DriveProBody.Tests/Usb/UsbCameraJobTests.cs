@@ -152,6 +152,11 @@ namespace DriveProBody.Tests.Usb
                 z.Save(zip);
             }
 
+            var broken = Path.Combine(work, "broken.zip");
+            File.WriteAllBytes(broken, image);
+            Assert.False(usb.Camera(uuid).UpgradeFirmwareZip(broken));
+            Assert.Equal(0, usb.StateInt("upgrades"));
+
             Assert.True(usb.Camera(uuid).UpgradeFirmwareZip(zip));
             Assert.Equal(1, usb.StateInt("upgrades"));
             Assert.Equal(image.Length, usb.StateInt("upgrade_size"));
