@@ -201,16 +201,18 @@ namespace DockingApp.Pages.FileManage
             while (sqliteDataReader.Read())
             {
                 string tmpAgentID = sqliteDataReader["AgentID"].ToString();
-                // Same length plus containment means the whole value is the old name, possibly in
-                // another case, so it is replaced outright. Longer values get every case-sensitive
-                // occurrence replaced.
-                if (tmpAgentID.Length == selectItemOwner.Length)
+                // A value equal to the old name is replaced outright. Otherwise only the first
+                // occurrence that is a whole owner name is replaced, as in AddOwner.
+                if (tmpAgentID == selectItemOwner)
                 {
                     tmpAgentID = modifyOwnerName;
                 }
                 else
                 {
-                    tmpAgentID = tmpAgentID.Replace(selectItemOwner, modifyOwnerName);
+                    int index = AddOwner.FindOwnerIndex(tmpAgentID, selectItemOwner, allOwner.Items);
+                    if (index < 0)
+                        continue;
+                    tmpAgentID = tmpAgentID.Remove(index, selectItemOwner.Length).Insert(index, modifyOwnerName);
                 }
 
                 agentID.Add(tmpAgentID);
