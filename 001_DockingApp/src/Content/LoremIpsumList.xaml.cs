@@ -188,7 +188,7 @@ namespace DockingApp.Content
                 FileLink.TabSelectColor = "";
                 VideoLink.TabSelectColor = "";
 
-                //2023/7/3:#1155-因此刻ui以啟動，通知背後顯示電量符號。
+                //2023/7/3:因此刻ui以啟動，通知背後顯示電量符號。
                 global_var.isDPBToolBusy = false;
             }
             catch(Exception ex)

@@ -25,7 +25,7 @@ namespace DockingApp.Tests.FileManager
         private static string Date(int month, int day, int hour = 12) => new DateTime(2026, month, day, hour, 0, 0).ToString("yyyy/MM/dd HH:mm:ss");
 
         [Fact]
-        public void Job1_MigratedDatabaseIsListedByDateKeywordTypeOwnerAndCategory()
+        public void MigratedDatabaseIsListedByDateKeywordTypeOwnerAndCategory()
         {
             // A database of the layout before 1.3.0.0.
             Sql.SQLiteCmdExecution(Db, "CREATE TABLE DATA(ID INTEGER PRIMARY KEY AUTOINCREMENT, Title TEXT, DEVICE TEXT, OWNER TEXT, URL TEXT, Category TEXT, Description TEXT, date TEXT);");
@@ -60,7 +60,7 @@ namespace DockingApp.Tests.FileManager
         }
 
         [Fact]
-        public void Job2_RefreshDropsTheRowsWhoseFilesAreGone()
+        public void RefreshDropsTheRowsWhoseFilesAreGone()
         {
             new DatabaseStructure(Db);
             string kept = MakeFile("CAM1/VIDEO/kept.MOV");
@@ -82,7 +82,7 @@ namespace DockingApp.Tests.FileManager
         }
 
         [Fact]
-        public void Job3_EditSetsOwnerCategoryAndAppendsTheNote()
+        public void EditSetsOwnerCategoryAndAppendsTheNote()
         {
             new DatabaseStructure(Db);
             string url = MakeFile("CAM1/VIDEO/clip01.MOV");
@@ -108,7 +108,7 @@ namespace DockingApp.Tests.FileManager
         }
 
         [Fact]
-        public void Job4_ExportCopiesIntoTheCameraFolderAndDeleteRemovesFileAndRow()
+        public void ExportCopiesIntoTheCameraFolderAndDeleteRemovesFileAndRow()
         {
             new DatabaseStructure(Db);
             string url = MakeFile("CAM1/VIDEO/clip01.MOV", "video bytes");
@@ -194,7 +194,7 @@ namespace DockingApp.Tests.FileManager
         #endregion
 
         [Fact]
-        public void Job5_OwnersAndCategoriesAreAddedRenamedDeletedAndTheRowsFollow()
+        public void OwnersAndCategoriesAreAddedRenamedDeletedAndTheRowsFollow()
         {
             new DatabaseStructure(Db);
             string a = MakeFile("CAM1/VIDEO/a.MOV"), b = MakeFile("CAM1/VIDEO/b.MOV"), c = MakeFile("CAM2/VIDEO/c.MOV");
@@ -231,7 +231,7 @@ namespace DockingApp.Tests.FileManager
         }
 
         [Fact]
-        public void Job6_TheMapRouteIsReadFromTheVideosGpsRecords()
+        public void TheMapRouteIsReadFromTheVideosGpsRecords()
         {
             // Five records before the sixth (their positions are replaced by its), then two more fixes.
             var records = new List<GpsRecord>();
@@ -261,7 +261,7 @@ namespace DockingApp.Tests.FileManager
         }
 
         [Fact]
-        public void Job7_SnapshotAndTrimMakeAnImageAndAShorterClipWithTheirRows()
+        public void SnapshotAndTrimMakeAnImageAndAShorterClipWithTheirRows()
         {
             new DatabaseStructure(Db);
             string source = Path.Combine(Dir, "CAM1", "VIDEO", "drive01.MOV");
@@ -337,7 +337,7 @@ namespace DockingApp.Tests.FileManager
         }
 
         [Fact]
-        public void Job8_MetadataTheBackupRecordsIsReadBackForTheList()
+        public void MetadataTheBackupRecordsIsReadBackForTheList()
         {
             new DatabaseStructure(Db);
             var records = Enumerable.Range(0, 5).Select(i => new GpsRecord(9, 0, i, 0, 0)).ToList();

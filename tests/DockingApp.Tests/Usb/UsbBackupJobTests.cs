@@ -9,8 +9,8 @@ using Xunit;
 namespace DockingApp.Tests.Usb
 {
     /// <summary>
-    /// Issue [USB], jobs 8 (back up a camera's files to the PC; stop; format after backup) and 9
-    /// (GPS assistance files to the camera's SYSTEM folder), each run the way the program joins it:
+    /// Backing up a camera's files to the PC (with stop and format after backup) and copying GPS
+    /// assistance files to the camera's SYSTEM folder, each run the way the program joins it:
     /// USB arrival → USBCamera.CheckUSBCamerasStatus → BackupDialog.BackupStart → USBCamera.Backup on
     /// every timer tick → Backup_Thread.ThreadBackupInit / ThreadBackup → files, data.db rows, LED.
     /// </summary>
@@ -18,13 +18,13 @@ namespace DockingApp.Tests.Usb
     public class UsbBackupJobTests : UsbBackupTestBase
     {
         /// <summary>
-        /// Job 8: the camera's video, photo and audio files are copied to
+        /// Backup: the camera's video, photo and audio files are copied to
         /// BackupPath\uuid\VIDEO|PHOTO|AUDIO, each gets a DATA row (name without extension, camera
         /// uuid, metadata from the file, destination URL, SHA-256 of the file), the camera's LED goes
         /// to Finished, and with the format preference off the camera keeps its files.
         /// </summary>
         [Fact]
-        public void Job8_BackupCopiesTheCameraFilesAndRecordsThem()
+        public void BackupCopiesTheCameraFilesAndRecordsThem()
         {
             byte[] video = Mov("AGENT-7", "Traffic");
             byte[] photo = { 0xFF, 0xD8, 0xFF, 0xE0, 1, 2, 3 };
@@ -61,14 +61,14 @@ namespace DockingApp.Tests.Usb
         }
 
         /// <summary>
-        /// Job 8, stop (BackupDialog's Stop → Backup_Thread.Stop2Backup): a backup stopped while it
+        /// Stop (BackupDialog's Stop → Backup_Thread.Stop2Backup): a backup stopped while it
         /// copies ends as Stop after the file in hand (its copy and row are kept); the files after it
         /// are not copied and get no row, and the timer stops calling Backup.
         /// The copy is held after its first file by holding Backup_Thread.lockerForSqliteCmd, the
         /// lock the copy takes to write each row, so the stop lands while the job is working.
         /// </summary>
         [Fact]
-        public void Job8_StopEndsARunningBackupAfterTheFileInHand()
+        public void StopEndsARunningBackupAfterTheFileInHand()
         {
             for (int i = 1; i <= 3; i++)
                 CameraFile("VIDEO", "2026_0101_12000" + i + "_00" + i + ".MP4", Mov("A", "C", 100 * i));
@@ -102,13 +102,13 @@ namespace DockingApp.Tests.Usb
         }
 
         /// <summary>
-        /// Job 8, format after backup (preference BackupAndFormat): once the backup is complete the
+        /// Format after backup (preference BackupAndFormat): once the backup is complete the
         /// camera is formatted (USBCamera.AutoFormat → FormatDisk(null, isCompleteFormat: true)); its
         /// files are gone, the PC copies and rows stay, the camera is busy while formatting and the
         /// GPS files are marked for copying again.
         /// </summary>
         [Fact]
-        public void Job8_BackupAndFormatFormatsTheCameraAfterACompleteBackup()
+        public void BackupAndFormatFormatsTheCameraAfterACompleteBackup()
         {
             global_var.BackupAndFormat = true;
             byte[] video = Mov("B", "D");
@@ -134,7 +134,7 @@ namespace DockingApp.Tests.Usb
         }
 
         /// <summary>
-        /// Job 9: on a timer tick an unlocked DPB60A camera that is not backing up gets the u-blox
+        /// GPS assistance: on a timer tick an unlocked DPB60A camera that is not backing up gets the u-blox
         /// AssistNow set copied into its SYSTEM folder (copyAssistFilesToDPB(diskletter,
         /// UBloxAssistNow)), once: the next tick copies nothing.
         /// The program keeps the set in AppPath + @"\download\AssistNow\SYSTEM"; under Mono that is
@@ -143,7 +143,7 @@ namespace DockingApp.Tests.Usb
         /// folder is "E" + @":\SYSTEM", the working directory's link into the camera's storage.
         /// </summary>
         [Fact]
-        public void Job9_AssistNowFilesAreCopiedToTheCameraSystemFolderOnce()
+        public void AssistNowFilesAreCopiedToTheCameraSystemFolderOnce()
         {
             string store = FirmwareManager.AppPath + @"\download\AssistNow\SYSTEM";
             bool storeExisted = Directory.Exists(store);
