@@ -705,9 +705,9 @@ namespace DriveProBody.AlraTia
                     }
                     Thread.Sleep(5000);
                     docking.DPBs[port].cameraInfo.userlabel = GetDeviceUserLabel(docking, docking.DPBs[port], CmdDic);
-                    if (!string.IsNullOrEmpty(docking.DPBs[port].cameraInfo.userlabel) && docking.DPBs[port].cameraInfo.userlabel.Length <= 20)
+                    if (!string.IsNullOrEmpty(docking.DPBs[port].cameraInfo.userlabel) && docking.DPBs[port].cameraInfo.userlabel.Length <= Constants.DPB_UserLabel_MaxLength)
                     {
-                        oSW = DockSshCommand.sender(docking.sshClient, docking.DPBs[port].cameraInfo.uuid, docking.DPBs[port].cameraInfo.genericPath, 0, 0, "0");
+                        oSW = DockSshCommand.sender(docking.sshClient, docking.DPBs[port].cameraInfo.uuid, docking.DPBs[port].cameraInfo.genericPath, (int)DockSshCommand.RWmethod.read_state, 0, "0");
                         break;
                     }
                 }
@@ -742,7 +742,7 @@ namespace DriveProBody.AlraTia
                                 case "DPB_TEAMSYNC_GROUP":
                                     {
                                         string cHex = "";
-                                        oSW = DockSshCommand.sender(docking.sshClient, docking.DPBs[port].cameraInfo.uuid, docking.DPBs[port].cameraInfo.genericPath, 0, tmp, "0");
+                                        oSW = DockSshCommand.sender(docking.sshClient, docking.DPBs[port].cameraInfo.uuid, docking.DPBs[port].cameraInfo.genericPath, (int)DockSshCommand.RWmethod.read_state, tmp, "0");
                                         if (Convert.ToInt32(((object[])oSW)[0]) > 0 && Convert.ToInt32(((object[])oSW)[0]) <= 16)
                                             cHex = ((object[])oSW)[1].ToString();
                                         // The value is parsed from the response regardless of the
@@ -755,7 +755,7 @@ namespace DriveProBody.AlraTia
                                 case "DPB_TIME_ZONE":
                                     {
                                         string mstrin_len = "";
-                                        oSW = DockSshCommand.sender(docking.sshClient, docking.DPBs[port].cameraInfo.uuid, docking.DPBs[port].cameraInfo.genericPath, 1, tmp, "0");
+                                        oSW = DockSshCommand.sender(docking.sshClient, docking.DPBs[port].cameraInfo.uuid, docking.DPBs[port].cameraInfo.genericPath, (int)DockSshCommand.RWmethod.read_string, tmp, "0");
                                         // The time zone is read with mode 1 and converted through
                                         // ParseIntoTIME_ZONE, so val holds the enum's int value
                                         // rather than the raw text.
@@ -766,7 +766,7 @@ namespace DriveProBody.AlraTia
                                     }
                                 default:
                                     Debug.WriteLine("[AlraTia] default cmd{0}, IP:{1} ", tmp, docking.DockInfo.DockingIP);
-                                    oSW = DockSshCommand.sender(docking.sshClient, docking.DPBs[port].cameraInfo.uuid, docking.DPBs[port].cameraInfo.genericPath, 0, tmp, "0");
+                                    oSW = DockSshCommand.sender(docking.sshClient, docking.DPBs[port].cameraInfo.uuid, docking.DPBs[port].cameraInfo.genericPath, (int)DockSshCommand.RWmethod.read_state, tmp, "0");
                                     if (Convert.ToInt32(((object[])oSW)[0]) <= 16)
                                         val = Convert.ToInt32(ParseResponse(((object[])oSW)[1].ToString()));
                                     break;
@@ -832,7 +832,7 @@ namespace DriveProBody.AlraTia
                 if (CmdDic.TryGetValue("DPB_SD_CARD_STATUS", out temp))
                 {
                     bool isError = false;
-                    oSW = DockSshCommand.sender(docking.sshClient, docking.DPBs[port].cameraInfo.uuid, docking.DPBs[port].cameraInfo.genericPath, 0, temp, "0");
+                    oSW = DockSshCommand.sender(docking.sshClient, docking.DPBs[port].cameraInfo.uuid, docking.DPBs[port].cameraInfo.genericPath, (int)DockSshCommand.RWmethod.read_state, temp, "0");
                     // Element 0 of the sender result is treated here as a success boolean. A reply
                     // greater than 0 marks an SD card error, and a failed or unparseable read
                     // reports no error.
@@ -883,7 +883,7 @@ namespace DriveProBody.AlraTia
                 if (CmdDic.TryGetValue("DPB_RESERVEDSPACE_VIDEOSIZE", out temp))
                 {
                     string cHex = "";
-                    oSW = DockSshCommand.sender(docking.sshClient, docking.DPBs[port].cameraInfo.uuid, docking.DPBs[port].cameraInfo.genericPath, 0, temp, "0");
+                    oSW = DockSshCommand.sender(docking.sshClient, docking.DPBs[port].cameraInfo.uuid, docking.DPBs[port].cameraInfo.genericPath, (int)DockSshCommand.RWmethod.read_state, temp, "0");
                     if ((bool)((object[])oSW)[0])
                         cHex = ParseResponse(((object[])oSW)[1].ToString());
                     // The reply has the form "<reserved>-<video size>". For example, "2-30" gives
@@ -917,7 +917,7 @@ namespace DriveProBody.AlraTia
                 CmdDic.TryGetValue("DPB_USERLABEL", out temp);
             }
                 
-            object oSW = DockSshCommand.sender(docking.sshClient, dpbInfo.cameraInfo.uuid, dpbInfo.cameraInfo.genericPath, 1, temp, "0");
+            object oSW = DockSshCommand.sender(docking.sshClient, dpbInfo.cameraInfo.uuid, dpbInfo.cameraInfo.genericPath, (int)DockSshCommand.RWmethod.read_string, temp, "0");
 
             if (Convert.ToInt32(((object[])oSW)[0]) <= 16)
                 cHex = ((object[])oSW)[1].ToString();
@@ -935,7 +935,7 @@ namespace DriveProBody.AlraTia
             int teamsync = 0;
             if (CmdDic.TryGetValue("DPB_TEAMSYNC_GROUP", out temp)) 
             {
-                object oSW = DockSshCommand.sender(docking.sshClient, dpbInfo.cameraInfo.uuid, dpbInfo.cameraInfo.genericPath, 0, temp, "0");
+                object oSW = DockSshCommand.sender(docking.sshClient, dpbInfo.cameraInfo.uuid, dpbInfo.cameraInfo.genericPath, (int)DockSshCommand.RWmethod.read_state, temp, "0");
                 if (Convert.ToInt32(((object[])oSW)[0]) <= 16)
                 {
                     if (int.TryParse(ParseResponse(((object[])oSW)[1].ToString()), out int num))

@@ -3036,7 +3036,7 @@ namespace DriveProBody.AlraTia
             try
             {
 
-                if (newHostName.Length > 16)
+                if (newHostName.Length > DPD6N.HostName_MaxLength)
                 {
                     return false;
                 }
@@ -3132,7 +3132,7 @@ namespace DriveProBody.AlraTia
         /// </summary>
         public static bool setUserlabel(string UUID, string userlabel)
         {
-            if (userlabel.Length > 20) return false;
+            if (userlabel.Length > Constants.DPB_UserLabel_MaxLength) return false;
 
             DPD6N docking = new DPD6N();
             Camera dpbInfo = new Camera();
