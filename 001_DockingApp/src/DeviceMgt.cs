@@ -24,7 +24,7 @@ namespace DockingApp
             process.Start();
         }
        
-        public static string Encypt(string source)
+        public static string Encrypt(string source)
         {
             string sKey = "CHANGEME";
             string sIV = "CHANGEIV";
@@ -42,7 +42,7 @@ namespace DockingApp
             return BitConverter.ToString(results).Replace("-", string.Empty);
         }
 
-        public static string DesEncypt(string encryptPwd)
+        public static string Decrypt(string encryptPwd)
         {
             string encPwd = encryptPwd;
 

@@ -258,9 +258,9 @@ namespace DockingApp
 
             if (File.Exists(IniJson_StoreUrl))
             {
-                using (StreamReader QrCodeFile = new StreamReader(IniJson_StoreUrl))
+                using (StreamReader iniJsonReader = new StreamReader(IniJson_StoreUrl))
                 {
-                    string jsondata = QrCodeFile.ReadToEnd();
+                    string jsondata = iniJsonReader.ReadToEnd();
                     try
                     {
                         FirmwareManager.iniData = JsonConvert.DeserializeObject<IniData>(jsondata);
@@ -272,7 +272,7 @@ namespace DockingApp
                         HandleException(ex);
                     }
                     
-                    QrCodeFile.Close();
+                    iniJsonReader.Close();
                 }
             }
             else {
@@ -347,9 +347,9 @@ namespace DockingApp
 
             if (File.Exists(IniJson_StoreUrl))
             {
-                using (StreamReader QrCodeFile = new StreamReader(IniJson_StoreUrl))
+                using (StreamReader iniJsonReader = new StreamReader(IniJson_StoreUrl))
                 {
-                    string jsondata = QrCodeFile.ReadToEnd();
+                    string jsondata = iniJsonReader.ReadToEnd();
                     try
                     {
                         FirmwareManager.iniData = JsonConvert.DeserializeObject<IniData>(jsondata);
@@ -361,7 +361,7 @@ namespace DockingApp
                         HandleException(ex);
                     }
                     
-                    QrCodeFile.Close();
+                    iniJsonReader.Close();
                 }
             }
             else

@@ -79,19 +79,19 @@ namespace DockingApp
 
             int type = global_var.selectIndex;
 
-            bool fooResult = false;
+            bool passwordMatches = false;
             // The password is read here, on the UI thread, because the PasswordBox must not be
             // touched from the worker task below.
             string password = PasswordBox.Password.ToString();
 
             // ConfirmPassword runs on a pool thread so the window stays responsive. The await
             // resumes on the UI thread, so the controls below can be updated directly.
-            fooResult = await Task.Factory.StartNew(() =>
+            passwordMatches = await Task.Factory.StartNew(() =>
             {
                 return camera.ConfirmPassword(password);
             });
 
-            if (fooResult)
+            if (passwordMatches)
             {
                 // The count is stored on the camera object, so a match also clears strikes from
                 // earlier attempts, including those made through another instance of this panel.
@@ -147,7 +147,7 @@ namespace DockingApp
                 PasswordBox.IsEnabled = true;
             }
 
-            return fooResult;
+            return passwordMatches;
         }
 
         /// <summary>
@@ -164,15 +164,15 @@ namespace DockingApp
 
             int type = global_var.selectIndex;
 
-            bool fooResult = false;
+            bool passwordMatches = false;
             string password = PasswordBox.Password.ToString();
 
-            fooResult = await Task.Factory.StartNew(() =>
+            passwordMatches = await Task.Factory.StartNew(() =>
             {
                 return camera.ConfirmPassword(password);
             });
 
-            if (fooResult)
+            if (passwordMatches)
             {
                 camera.cameraInfo.passwordErrorCnt = 0;
 
@@ -221,7 +221,7 @@ namespace DockingApp
                 PasswordBox.IsEnabled = true;
             }
 
-            return fooResult;
+            return passwordMatches;
         }
 
         /// <summary>
@@ -235,15 +235,15 @@ namespace DockingApp
             MsgFrame.Visibility = Visibility.Hidden;
             PasswordBox.IsEnabled = false;
 
-            bool fooResult = false;
+            bool passwordMatches = false;
             string inputPWD = PasswordBox.Password;
 
-            fooResult = await Task.Factory.StartNew(() =>
+            passwordMatches = await Task.Factory.StartNew(() =>
             {
                 return camera.ConfirmPassword(inputPWD);
             });
 
-            if (fooResult == true)
+            if (passwordMatches == true)
             {
                 StatusFrame.Visibility = Visibility.Hidden;
                 MsgFrame.Visibility = Visibility.Visible;
@@ -267,7 +267,7 @@ namespace DockingApp
 
             PasswordBox.IsEnabled = true;
 
-            return fooResult;
+            return passwordMatches;
         }
 
         /// <summary>
@@ -281,15 +281,15 @@ namespace DockingApp
             ErrorCounter.Visibility = Visibility.Collapsed;
             PasswordBox.IsEnabled = false;
 
-            bool fooResult = false;
+            bool passwordMatches = false;
             string inputPWD = PasswordBox.Password;
 
-            fooResult = await Task.Factory.StartNew(() =>
+            passwordMatches = await Task.Factory.StartNew(() =>
             {
                 return dpbInfo.camera.ConfirmPassword(inputPWD);
             });
 
-            if (fooResult == true)
+            if (passwordMatches == true)
             {
                 dpbInfo.camera.passwordErrorCnt = 0;
 
@@ -337,7 +337,7 @@ namespace DockingApp
                 PasswordBox.IsEnabled = true;
             }
 
-            return fooResult;
+            return passwordMatches;
         }
 
         /// <summary>
@@ -351,15 +351,15 @@ namespace DockingApp
             ErrorCounter.Visibility = Visibility.Collapsed;
             PasswordBox.IsEnabled = false;
 
-            bool fooResult = false;
+            bool passwordMatches = false;
             string inputPWD = PasswordBox.Password;
 
-            fooResult = await Task.Factory.StartNew(() =>
+            passwordMatches = await Task.Factory.StartNew(() =>
             {
                 return dpbInfo.ConfirmPassword(inputPWD);
             });
 
-            if (fooResult == true)
+            if (passwordMatches == true)
             {
                 dpbInfo.cameraInfo.passwordErrorCnt = 0;
 
@@ -405,7 +405,7 @@ namespace DockingApp
                 PasswordBox.IsEnabled = true;
             }
 
-            return fooResult;
+            return passwordMatches;
         }
 
         /// <summary>
@@ -420,15 +420,15 @@ namespace DockingApp
             ErrorCounter.Visibility = Visibility.Collapsed;
             PasswordBox.IsEnabled = false;
 
-            bool fooResult = false;
+            bool passwordMatches = false;
             string inputPWD = PasswordBox.Password;
 
-            fooResult = await Task.Factory.StartNew(() =>
+            passwordMatches = await Task.Factory.StartNew(() =>
             {
                 return dpbInfo.camera.ConfirmPassword(inputPWD);
             });
 
-            if (fooResult == true)
+            if (passwordMatches == true)
             {
                 dpbInfo.camera.passwordErrorCnt = 0;
 
@@ -512,7 +512,7 @@ namespace DockingApp
                 PasswordBox.IsEnabled = true;
             }
 
-            return fooResult;
+            return passwordMatches;
         }
 
         /// <summary>
@@ -527,15 +527,15 @@ namespace DockingApp
             ErrorCounter.Visibility = Visibility.Collapsed;
             PasswordBox.IsEnabled = false;
 
-            bool fooResult = false;
+            bool passwordMatches = false;
             string inputPWD = PasswordBox.Password;
 
-            fooResult = await Task.Factory.StartNew(() =>
+            passwordMatches = await Task.Factory.StartNew(() =>
             {
                 return dpbInfo.ConfirmPassword(inputPWD);
             });
 
-            if (fooResult == true)
+            if (passwordMatches == true)
             {
                 dpbInfo.cameraInfo.passwordErrorCnt = 0;
 
@@ -607,7 +607,7 @@ namespace DockingApp
                 PasswordBox.IsEnabled = true;
             }
 
-            return fooResult;
+            return passwordMatches;
         }
 
         /// <summary>

@@ -429,9 +429,9 @@ namespace DockingApp.BackUpProc
         /// <summary>
         /// This replaces the audio list.
         /// </summary>
-        public void SetAudioFileCollection(string[] photoFileCollection)
+        public void SetAudioFileCollection(string[] audioFileCollection)
         {
-            m_audioFileCollection = photoFileCollection;
+            m_audioFileCollection = audioFileCollection;
         }
         public void SetFolderName(string folderName)
         {

@@ -24,7 +24,7 @@ namespace DockingApp.Content
         /// </summary>
         static string nowSelectedSource="";
         private bool firstTimeToShow;
-        private bool firstTime_fromNoDeiveToHasDevice;
+        private bool tabLinksEnabled;
         /// <summary>
         /// Keys must match the x:Name values in the XAML, because FindName looks each link up by
         /// its key.
@@ -219,13 +219,13 @@ namespace DockingApp.Content
             
             // This block runs once per instance, on the first layout pass, and it runs whether or
             // not a device is connected.
-            if (firstTime_fromNoDeiveToHasDevice == false)
+            if (tabLinksEnabled == false)
             {
                 SettingLink.IsEnabled = true;
                 ToolsLink.IsEnabled = true;
                 SettingLink.DisplayNameColor = "#ededed";
                 ToolsLink.DisplayNameColor = "#ededed";
-                firstTime_fromNoDeiveToHasDevice = true;
+                tabLinksEnabled = true;
             }
 
 

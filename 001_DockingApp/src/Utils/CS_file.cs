@@ -226,7 +226,7 @@ namespace DockingApp.Utils
         {
             if (sectionName == null)
                 throw new ArgumentNullException("sectionName");
-            string[] keyNames;
+            string[] values;
             int length;
 
             IntPtr pReturnedString = Marshal.AllocCoTaskMem(MaxSectionSize * Marshal.SystemDefaultCharSize);
@@ -250,13 +250,13 @@ namespace DockingApp.Utils
                     valueArray[i] = IniReadValue(sectionName, keysArray[i], inipath);
                 }
 
-                keyNames = valueArray;
+                values = valueArray;
             }
             finally
             {
                 Marshal.FreeCoTaskMem(pReturnedString);
             }
-            return keyNames;
+            return values;
         }
 
         public string[] GetKeyNames(string sectionName)

@@ -132,18 +132,18 @@ namespace DockingApp.Tests.Firmware
         }
 
         /// <summary>
-        /// Default camera password (PreferenceDevice BtnPwdSave_Click): stored as DeviceMgt.Encypt's
-        /// hex text under Words, never as typed, and DesEncypt gives the typed password back.
+        /// Default camera password (PreferenceDevice BtnPwdSave_Click): stored as DeviceMgt.Encrypt's
+        /// hex text under Words, never as typed, and Decrypt gives the typed password back.
         /// </summary>
         [Fact]
         public void DefaultCameraPasswordIsStoredEncodedAndDecodesBack()
         {
-            common.setRegistryValue("Words", DeviceMgt.Encypt("Cam-2468"));
+            common.setRegistryValue("Words", DeviceMgt.Encrypt("Cam-2468"));
 
             string stored = common.getRegistryValue(StartupName("Password")).ToString();
             Assert.NotEqual("Cam-2468", stored);
             Assert.Matches("^([0-9A-F]{2})+$", stored);
-            Assert.Equal("Cam-2468", DeviceMgt.DesEncypt(stored));
+            Assert.Equal("Cam-2468", DeviceMgt.Decrypt(stored));
         }
     }
 }

@@ -257,7 +257,7 @@ namespace DockingApp.Pages.FileManage
         /// the error is shown and nothing is wired. VCRedistVersion is used only in the tracking
         /// text.
         /// </summary>
-        public async Task InitializeFireFox(string VCRedistVersion)
+        public async Task InitializeWebView2(string VCRedistVersion)
         {
             try
             {
@@ -584,7 +584,7 @@ namespace DockingApp.Pages.FileManage
                             }
                             else
                             {
-                                await InitializeFireFox(VCVersion);
+                                await InitializeWebView2(VCVersion);
                             }
                         }
                         catch (Exception)
@@ -659,7 +659,7 @@ namespace DockingApp.Pages.FileManage
                     }
                     else
                     {
-                        await InitializeFireFox(VCVersion);
+                        await InitializeWebView2(VCVersion);
                     }
                 }
             }

@@ -93,7 +93,7 @@ namespace DockingApp.Pages.Preference
             }
             else
             {
-                // The box receives the stored string, which is the DeviceMgt.Encypt output written
+                // The box receives the stored string, which is the DeviceMgt.Encrypt output written
                 // by Save, not the typed text.
                 PwdBoxText.Password = common.getRegistryValue("Words").ToString();
             }
@@ -178,7 +178,7 @@ namespace DockingApp.Pages.Preference
                 }
                 else
                 {
-                    common.setRegistryValue("Words", DeviceMgt.Encypt(PwdBoxText.Password));
+                    common.setRegistryValue("Words", DeviceMgt.Encrypt(PwdBoxText.Password));
                 }
             }
         }
