@@ -807,14 +807,14 @@ namespace DriveProBody
             public bool ConfirmPassword(string Password)
             {
                 DPD6N info = new DPD6N();
-                Camera c3t = new Camera();
+                Camera dockedCamera = new Camera();
                 // The camera info must be read first because password confirmation needs it. If it
                 // cannot be read, the password is reported as wrong.
-                if (!DockSshCommand.TryGetDPBInfo(cameraInfo.uuid, out info, out c3t))
+                if (!DockSshCommand.TryGetDPBInfo(cameraInfo.uuid, out info, out dockedCamera))
                 {
                     return false;
                 }
-                return DockSshCommand.confirmPassword(cameraInfo.uuid, Password, info, c3t, null, null);
+                return DockSshCommand.confirmPassword(cameraInfo.uuid, Password, info, dockedCamera, null, null);
             }
 
             /// <summary>
@@ -844,11 +844,11 @@ namespace DriveProBody
                     }
 
                     DPD6N info = new DPD6N();
-                    Camera c3t = new Camera();
+                    Camera dockedCamera = new Camera();
                     // The result of the info lookup is ignored here. turnPasswordOn gets whatever
-                    // info and c3t came back, even on failure.
-                    DockSshCommand.TryGetDPBInfo(cameraInfo.uuid, out info, out c3t);
-                    bool result = DockSshCommand.turnPasswordOn(cameraInfo.uuid, NewPassword, info, c3t);
+                    // info and dockedCamera came back, even on failure.
+                    DockSshCommand.TryGetDPBInfo(cameraInfo.uuid, out info, out dockedCamera);
+                    bool result = DockSshCommand.turnPasswordOn(cameraInfo.uuid, NewPassword, info, dockedCamera);
                     if (result)
                     {
                         return true;
@@ -875,9 +875,9 @@ namespace DriveProBody
                         return false;
                     }
                     DPD6N info = new DPD6N();
-                    Camera c3t = new Camera();
-                    DockSshCommand.TryGetDPBInfo(cameraInfo.uuid, out info, out c3t);
-                    bool result = DockSshCommand.turnPasswordOff(cameraInfo.uuid, OriginalPassword, info, c3t, null);
+                    Camera dockedCamera = new Camera();
+                    DockSshCommand.TryGetDPBInfo(cameraInfo.uuid, out info, out dockedCamera);
+                    bool result = DockSshCommand.turnPasswordOff(cameraInfo.uuid, OriginalPassword, info, dockedCamera, null);
                     if (result)
                     {
                         return true;
@@ -978,9 +978,9 @@ namespace DriveProBody
                     if (!string.IsNullOrEmpty(Password) && !string.IsNullOrWhiteSpace(Password))
                     {
                         DPD6N info = new DPD6N();
-                        Camera c3t = new Camera();
-                        DockSshCommand.TryGetDPBInfo(cameraInfo.uuid, out info, out c3t);
-                        if (DockSshCommand.confirmPassword(cameraInfo.uuid, Password, info, c3t, null, null))
+                        Camera dockedCamera = new Camera();
+                        DockSshCommand.TryGetDPBInfo(cameraInfo.uuid, out info, out dockedCamera);
+                        if (DockSshCommand.confirmPassword(cameraInfo.uuid, Password, info, dockedCamera, null, null))
                         {
                             if (DockSshCommand.reset(cameraInfo.uuid))
                             {
@@ -1020,9 +1020,9 @@ namespace DriveProBody
                     if (!string.IsNullOrEmpty(Password) || !string.IsNullOrWhiteSpace(Password))
                     {
                         DPD6N info = new DPD6N();
-                        Camera c3t = new Camera();
-                        DockSshCommand.TryGetDPBInfo(cameraInfo.uuid, out info, out c3t);
-                        if (DockSshCommand.confirmPassword(cameraInfo.uuid, Password, info, c3t, null, null))
+                        Camera dockedCamera = new Camera();
+                        DockSshCommand.TryGetDPBInfo(cameraInfo.uuid, out info, out dockedCamera);
+                        if (DockSshCommand.confirmPassword(cameraInfo.uuid, Password, info, dockedCamera, null, null))
                         {
                             if (DockSshCommand.format(cameraInfo.uuid, isCompleteFormat))
                             {

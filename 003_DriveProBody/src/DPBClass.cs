@@ -2832,14 +2832,14 @@ namespace DriveProBody
                         if (dicCmdObj.TryGetValue("DPB_UNICODE_USERLABEL", out cmd))
                         {
                             int strLength = userlabel.Length;
-                            byte[] utf8Bytes = new byte[strLength * 2];
-                            utf8Bytes = Encoding.Unicode.GetBytes(userlabel);
+                            byte[] utf16Bytes = new byte[strLength * 2];
+                            utf16Bytes = Encoding.Unicode.GetBytes(userlabel);
                             // Builds hex text: two hex digits of the character count, then each
                             // UTF-16 code unit high byte first. For example "AB" gives "02" +
                             // "0041" + "0042" = "0200410042".
                             string dataStr = string.Format("{0:x2}", strLength);
                             for (int i = 0; i < strLength * 2; i = i + 2)
-                                dataStr += string.Format("{0:x2}", utf8Bytes[i + 1]) + string.Format("{0:x2}", utf8Bytes[i]);
+                                dataStr += string.Format("{0:x2}", utf16Bytes[i + 1]) + string.Format("{0:x2}", utf16Bytes[i]);
                             result &= NvUSBcmd.NewSetDevice_StringToByteData(hDisk, dataStr, (byte)cmd);
 
                         }
@@ -3542,7 +3542,7 @@ namespace DriveProBody
                     string curUuid = string.Empty;
                     string model = string.Empty;
                     string version = string.Empty;
-                    bool oldAudioDevice = false;
+                    bool isOldDpb10 = false;
 
                     var specialcmd = DPBCommand.dicCurModelNum;
                     //get dic info before reboot  
@@ -3632,7 +3632,7 @@ namespace DriveProBody
                                         // The identity changes if the letter changes.
                                         uuid = "DPB10" + "(" + dst + ")";
                                         version = strVer;
-                                        oldAudioDevice = true;
+                                        isOldDpb10 = true;
                                         break;
                                     }
                                 }
@@ -3722,7 +3722,7 @@ namespace DriveProBody
                                 version = version,
                                 settings = new Settings(),
                                 dic_settings = new Dictionary<string, int>(),
-                                isOldDPB10 = oldAudioDevice,
+                                isOldDPB10 = isOldDpb10,
                                 needUpdate = true,
                                 isWebcamMode = false,
                             };
@@ -3834,7 +3834,7 @@ namespace DriveProBody
                     string uuid = string.Empty;
                     string model = string.Empty;
                     string version = string.Empty;
-                    bool oldAudioDevice = false;
+                    bool isOldDpb10 = false;
                     if (isNova)
                         foreach (var dicCmd in DPBCommand.dicCurModelNum)
                         {
@@ -3890,7 +3890,7 @@ namespace DriveProBody
                                             model = "DPB10";
                                             uuid = "DPB10" + "(" + dst + ")";
                                             version = strVer;
-                                            oldAudioDevice = true;
+                                            isOldDpb10 = true;
                                             break;
                                         }
                                     }
@@ -3952,7 +3952,7 @@ namespace DriveProBody
                             version = version,
                             settings = new Settings(),
                             dic_settings = new Dictionary<string, int>(),
-                            isOldDPB10 = oldAudioDevice,
+                            isOldDPB10 = isOldDpb10,
                             needUpdate = true,
                             isWebcamMode = false,
                         };

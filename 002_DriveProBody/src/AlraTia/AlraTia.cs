@@ -863,12 +863,12 @@ namespace DriveProBody.AlraTia
                     //XX.XX.YYYY.S/F
                     docking.DPBs[port].cameraInfo.isCustomizedFW = true;
                     int pos = docking.DPBs[port].cameraInfo.version.LastIndexOf(".");
-                    string gett = docking.DPBs[port].cameraInfo.version.Substring(pos + 1, 1).ToString();
-                    if (gett == "S")
+                    string buildLetter = docking.DPBs[port].cameraInfo.version.Substring(pos + 1, 1).ToString();
+                    if (buildLetter == "S")
                     {
                         docking.DPBs[port].cameraInfo.isBindingSW = true;
                     }
-                    else if (gett == "F")
+                    else if (buildLetter == "F")
                     {
                         docking.DPBs[port].cameraInfo.isBindingSW = false;
                     }

@@ -1748,7 +1748,7 @@ namespace DriveProBody.AlraTia
         {
 
             int cmd;
-            bool isDocktHidden = false;
+            bool isDiskHidden = false;
 
             string cmdlock = "DPB_HIDDENSTORAGE";
 
@@ -1773,7 +1773,7 @@ namespace DriveProBody.AlraTia
                     Debug.WriteLine("checkDiskStatusHidden obj[1].ToString() : " + obj[1].ToString());
                     if ((obj[1].ToString()).Contains("receive data 1"))
                     {
-                        isDocktHidden = true;
+                        isDiskHidden = true;
 
                     }
                     else
@@ -1781,24 +1781,24 @@ namespace DriveProBody.AlraTia
                         // isNewerFirmware("1.7.9", v) is true when v is above 1.7.9.
                         if (dpbInfo.cameraInfo.model.Contains("DPB30") && isNewerFirmware("1.7.9", dpbInfo.cameraInfo.version))
                         {
-                            isDocktHidden = true;
+                            isDiskHidden = true;
                         }
                         else if (dpbInfo.cameraInfo.model.Contains("DPB60"))
                         {
-                            isDocktHidden = true;
+                            isDiskHidden = true;
                         }
                         else
                         {
-                            isDocktHidden = false;
+                            isDiskHidden = false;
                         }
                     }
-                    return isDocktHidden;
+                    return isDiskHidden;
 
                 }
 
             }
 
-            return isDocktHidden;
+            return isDiskHidden;
 
         }
 
@@ -2991,12 +2991,12 @@ namespace DriveProBody.AlraTia
 
                 ByteArrayToFile(MappingPath, fileByteArray);
 
-                Thread nput = new Thread(() =>
+                Thread upgradeThread = new Thread(() =>
                 {
                     UpgradeDockingFW(docking);
                 });
-                nput.Start();
-                nput.Join(5000);
+                upgradeThread.Start();
+                upgradeThread.Join(5000);
 
                 // Gives the dock time to go down before polling, so it is not found still up
                 // before the reboot.
