@@ -2278,7 +2278,7 @@ namespace DriveProBody
                 if (DPBClass.DPBInfo.TryGetDPBInfoAndCmd(UUID, out DPBInfo, out dicCmdObj, out hDisk))
                 {
                     var localdt = DateTime.Now;
-                    if (datetime != null) localdt = ((DateTime?)datetime).Value;
+                    if (datetime != null) localdt = datetime.Value;
                     // The date becomes yyyyMMdd and the time HHmmss, each parsed to an int. For
                     // example 09:05:07 gives the int 90507, which drops its leading zero.
                     string strDate = localdt.Year.ToString("D4") + localdt.Month.ToString("D2") + localdt.Day.ToString("D2");
@@ -2346,7 +2346,7 @@ namespace DriveProBody
                 if (DPBClass.DPBInfo.TryGetDPBInfoAndCmd(UUID, out DPBInfo, out dicCmdObj, out hDisk))
                 {
                     var localdt = DateTime.Now;
-                    if (datetime != null) localdt = ((DateTime?)datetime).Value;
+                    if (datetime != null) localdt = datetime.Value;
                     string strDate = localdt.Year.ToString("D4") + localdt.Month.ToString("D2") + localdt.Day.ToString("D2");
                     string strTime = localdt.Hour.ToString("D2") + localdt.Minute.ToString("D2") + localdt.Second.ToString("D2");
                     byte[] state = new Byte[50];

@@ -81,7 +81,7 @@ namespace DockingApp.Pages.DockingConnect
             ConfigHostCheckBox();
             // Combo index is the group itself: 0 is "Off" and 1 to 9 are groups 1 to 9.
             Groupnumber.SelectedIndex = networkCamera.TeamSyncGroup;
-            SetHostCBox.IsChecked = ((DriveProBody.Settings)networkCamera.settings).BLE_TRIGGER_HOST == 1;
+            SetHostCBox.IsChecked = networkCamera.settings.BLE_TRIGGER_HOST == 1;
             if (Groupnumber.SelectedIndex == 0)
             {
                 SetHostCBox.Visibility = Visibility.Hidden;

@@ -23,7 +23,7 @@ namespace DockingApp.Pages.DockingConnect
             get
             {
                 // Only a value of 1 counts as leader; any other value is shown as team member.
-                if (((DriveProBody.Settings)networkCamera.settings).BLE_TRIGGER_HOST == 1)
+                if (networkCamera.settings.BLE_TRIGGER_HOST == 1)
                 {
                     return DockingApp.Resources.Resources.strLeader;
                 }

@@ -348,7 +348,7 @@ namespace DockingApp.Pages.DockingConnect
                         DeviceUnlockedStatus = networkCamera.cameraInfo.diskStatus;
                         HasPassword = networkCamera.cameraInfo.islock;
                         GroupNumber = networkCamera.cameraInfo.TEAMSYNC_GROUP;
-                        BleTriggerHost = ((DriveProBody.Settings)networkCamera.settings).BLE_TRIGGER_HOST;
+                        BleTriggerHost = networkCamera.settings.BLE_TRIGGER_HOST;
                         // An empty level shows "– –%" but keeps the previous stored value, so the
                         // battery icon is not reset.
                         DeviceBatteryStatusInfo = networkCamera.cameraInfo.batterylevel;

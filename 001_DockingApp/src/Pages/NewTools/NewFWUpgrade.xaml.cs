@@ -458,18 +458,18 @@ namespace DockingApp.Pages.NewTools
             // because the completion handler casts e.Result directly.
             if (!FirmwareManager.IsCompressFileGood(mDpbInfo)) //compressed fw file might be corrupted
             {
-                e.Result = (Boolean)false;
+                e.Result = false;
                 return;
             }
             string firmwarePath = FirmwareManager.GetFirmwareZipPath(mDpbInfo.cameraInfo.model);
             if (firmwarePath == null)
             {
-                e.Result = (Boolean)false;
+                e.Result = false;
                 return;
 
             }
             Boolean result = mDpbInfo.UpgradeFWByZip(firmwarePath);
-            e.Result = (Boolean)result;
+            e.Result = result;
         }
         private void FirmwareUpgradeBackgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
