@@ -1,7 +1,7 @@
 /*
  * STAND-IN for the body-worn camera and its vendor USB DLL (NvUSB_x64.dll).
  * This is not the vendor's code: it is a small plain camera written from what the library
- * (003_DriveProBody/src/NvUSBcmd.cs, DPBClass.cs, DPBCommand.cs) sends and reads, so the
+ * (DriveProBody/src/NvUSBcmd.cs, DPBClass.cs, DPBCommand.cs) sends and reads, so the
  * library's own logic can run in the Mono test run. Built by stubs/NvUSB/build.sh as
  * libNvUSB_x64.so, which Mono loads for DllImport("NvUSB_x64.dll").
  *

@@ -13,7 +13,7 @@ if [ -z "$DOCK_STANDIN_INSIDE" ]; then
     exec unshare -m -n env DOCK_STANDIN_INSIDE=1 bash "$HERE/run.sh" "$@"
 fi
 
-PASSWORD='<dock-root-password>'   # the literal in 002_DriveProBody/src/AlraTia/AlraTia.cs
+PASSWORD='<dock-root-password>'   # the literal in DriveProBody/src/AlraTia/AlraTia.cs
 
 ip link set lo up
 # A private /run: sshd's privilege-separation dir and our files; nothing of it reaches the host.
