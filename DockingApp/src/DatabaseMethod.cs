@@ -21,6 +21,25 @@ namespace DockingApp
             return value == null ? null : value.Replace("'", "''");
         }
 
+        /// <summary>
+        /// Index of the entry equal to name in a value of names joined by ", ", as the owner and
+        /// category columns hold them, or -1 when no entry is exactly that name.
+        /// </summary>
+        internal static int FindJoinedNameIndex(string joined, string name)
+        {
+            string[] parts = joined.Split(new[] { ", " }, StringSplitOptions.None);
+            int pos = 0;
+            foreach (string part in parts)
+            {
+                if (part == name)
+                {
+                    return pos;
+                }
+                pos += part.Length + 2;
+            }
+            return -1;
+        }
+
         public static List<VideoInfoTable> getVideoInfoMembers()
         {
             string cmd_str = "SELECT * FROM " + global_var.DATA_TABLE + " ;";

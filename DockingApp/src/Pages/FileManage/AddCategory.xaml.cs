@@ -346,7 +346,7 @@ namespace DockingApp.Pages.FileManage
                         // at the end drops the separator before it; anywhere else it drops the
                         // separator after it. With "Work" (length 4) at index 10 of a 14-character
                         // value, 10 + 4 = 14, so Remove(8, 6) runs; at index 0 it is Remove(0, 6).
-                        int index = FindCategoryIndex(originCategory, SelectItemCategory);
+                        int index = DatabaseMethod.FindJoinedNameIndex(originCategory, SelectItemCategory);
                         if (index < 0)
                         {
                             continue;
@@ -600,7 +600,7 @@ namespace DockingApp.Pages.FileManage
                     {
                         // Only the entry equal to the old name is changed in the joined value.
                         // "A, Work" renamed to "Job" becomes "A, Job".
-                        int index = FindCategoryIndex(originCategory, selectItemCategory);
+                        int index = DatabaseMethod.FindJoinedNameIndex(originCategory, selectItemCategory);
                         if (index < 0)
                         {
                             continue;
@@ -712,20 +712,6 @@ namespace DockingApp.Pages.FileManage
                 BtnModify.IsEnabled = false;
                 BtnModify.Foreground = new SolidColorBrush(Cl);
             }
-        }
-        internal static int FindCategoryIndex(string joined, string name)
-        {
-            string[] parts = joined.Split(new[] { ", " }, StringSplitOptions.None);
-            int pos = 0;
-            foreach (string part in parts)
-            {
-                if (part == name)
-                {
-                    return pos;
-                }
-                pos += part.Length + 2;
-            }
-            return -1;
         }
         private static string EscapeSqlText(string value)
         {

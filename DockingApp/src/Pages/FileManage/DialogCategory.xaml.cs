@@ -203,7 +203,7 @@ namespace DockingApp.Pages.FileManage
                 }
                 else
                 {
-                    int index = AddCategory.FindCategoryIndex(fusionCate, oldCategory);
+                    int index = DatabaseMethod.FindJoinedNameIndex(fusionCate, oldCategory);
                     if (index < 0)
                     {
                         continue;

@@ -201,15 +201,15 @@ namespace DockingApp.Pages.FileManage
             while (sqliteDataReader.Read())
             {
                 string tmpAgentID = sqliteDataReader["AgentID"].ToString();
-                // A value equal to the old name is replaced outright. Otherwise only the first
-                // occurrence that is a whole owner name is replaced, as in AddOwner.
+                // A value equal to the old name is replaced outright. Otherwise only the entry
+                // equal to the old name is replaced, as in AddOwner.
                 if (tmpAgentID == selectItemOwner)
                 {
                     tmpAgentID = modifyOwnerName;
                 }
                 else
                 {
-                    int index = AddOwner.FindOwnerIndex(tmpAgentID, selectItemOwner, allOwner.Items);
+                    int index = DatabaseMethod.FindJoinedNameIndex(tmpAgentID, selectItemOwner);
                     if (index < 0)
                         continue;
                     tmpAgentID = tmpAgentID.Remove(index, selectItemOwner.Length).Insert(index, modifyOwnerName);

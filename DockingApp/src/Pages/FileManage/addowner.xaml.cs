@@ -55,38 +55,6 @@ namespace DockingApp.Pages.FileManage
             return value == null ? value : value.Replace("'", "''");
         }
 
-        /// <summary>
-        /// Returns the index of the first occurrence of owner in agentID that is not part of a
-        /// longer owner name from the list, or -1 when there is none.
-        /// </summary>
-        internal static int FindOwnerIndex(string agentID, string owner, ItemCollection owners)
-        {
-            int index = agentID.IndexOf(owner, StringComparison.Ordinal);
-            while (index >= 0)
-            {
-                bool insideOther = false;
-                foreach (object item in owners)
-                {
-                    string other = item.ToString();
-                    if (other.Length <= owner.Length)
-                        continue;
-                    int start = agentID.IndexOf(other, StringComparison.Ordinal);
-                    while (start >= 0 && !insideOther)
-                    {
-                        if (start <= index && index + owner.Length <= start + other.Length)
-                            insideOther = true;
-                        start = agentID.IndexOf(other, start + 1, StringComparison.Ordinal);
-                    }
-                    if (insideOther)
-                        break;
-                }
-                if (!insideOther)
-                    return index;
-                index = agentID.IndexOf(owner, index + 1, StringComparison.Ordinal);
-            }
-            return -1;
-        }
-
         private void BtnAdd_Click(object sender, RoutedEventArgs e)
         {
             allOwner.IsEnabled = false;
@@ -381,7 +349,7 @@ namespace DockingApp.Pages.FileManage
                     }
                     else
                     {
-                        int index = FindOwnerIndex(newAgentID, selectItemOwner, allOwner.Items);
+                        int index = DatabaseMethod.FindJoinedNameIndex(newAgentID, selectItemOwner);
                         if (index < 0)
                             continue;
                         if ((index + selectItemOwner.Length) == newAgentID.Length)
@@ -396,7 +364,7 @@ namespace DockingApp.Pages.FileManage
                         {
                             // Otherwise the owner and the two characters after it are removed, so
                             // the next owner moves to its place. Example: an owner of length 3 at
-                            // index 0 gives Remove(0, 5). This relies on FindOwnerIndex finding the
+                            // index 0 gives Remove(0, 5). This relies on FindJoinedNameIndex finding the
                             // first whole occurrence of the name.
                             newAgentID = newAgentID.Remove(index, selectItemOwner.Length + 2);
                         }
@@ -648,9 +616,9 @@ namespace DockingApp.Pages.FileManage
                     }
                     else
                     {
-                        // Only the first occurrence that is a whole owner name is replaced, so
-                        // owners whose names merely contain the old name keep theirs.
-                        int index = FindOwnerIndex(newAgentID, selectItemOwner, allOwner.Items);
+                        // Only the entry equal to the old name is replaced, so owners whose names
+                        // merely contain the old name keep theirs.
+                        int index = DatabaseMethod.FindJoinedNameIndex(newAgentID, selectItemOwner);
                         if (index < 0)
                             continue;
                         newAgentID = newAgentID.Remove(index, selectItemOwner.Length).Insert(index, modifyOwnerName);
