@@ -17,16 +17,26 @@ namespace DockingApp
             waveIn.DataAvailable += (s, e) =>
             {
                 writer.Write(e.Buffer, 0, e.BytesRecorded);
-                // Keeps the header valid, since nothing stops the recording.
+                // Keeps the header valid while the recording runs.
                 writer.Flush();
             };
-            waveIn.RecordingStopped += (s, e) => writer?.Dispose();
+            waveIn.RecordingStopped += (s, e) =>
+            {
+                writer?.Dispose();
+                waveIn.Dispose();
+            };
         }
 
         public void StartRecording()
         {
             writer = new WaveFileWriter(filePath, waveIn.WaveFormat);
             waveIn.StartRecording();
+        }
+
+        /// <summary>Ends the recording; the file is closed once the device has stopped.</summary>
+        public void StopRecording()
+        {
+            waveIn.StopRecording();
         }
     }
 }

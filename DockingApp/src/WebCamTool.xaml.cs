@@ -383,6 +383,11 @@ namespace DockingApp
         /// <summary>Release Mic device and webcam device</summary>
         private void ReleaseCamera()
         {
+            if (voiceRecorder != null)
+            {
+                voiceRecorder.StopRecording();
+                voiceRecorder = null;
+            }
             if (mmDevice != null)
             {
                 // The timer is stopped before the device is disposed, so later ticks do not read
