@@ -455,7 +455,7 @@ namespace DockingApp.Pages.NewTools
         private void FirmwareUpgradeBackgroundWorker_DoWork(object sender, DoWorkEventArgs e)
         {
             // Runs off the UI thread and touches no controls. Every path sets a Boolean result,
-            // because the completion handler casts e.Result directly.
+            // because the completion handler casts e.Result when the work did not throw.
             if (!FirmwareManager.IsCompressFileGood(mDpbInfo)) //compressed fw file might be corrupted
             {
                 e.Result = false;
@@ -473,7 +473,7 @@ namespace DockingApp.Pages.NewTools
         }
         private void FirmwareUpgradeBackgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            Boolean currentResult = (Boolean)e.Result;
+            Boolean currentResult = e.Error == null && (Boolean)e.Result;
             // Closing the waiting dialog ends the blocked ShowDialog call in the click handler.
             if(waitingDialog != null)
             {
