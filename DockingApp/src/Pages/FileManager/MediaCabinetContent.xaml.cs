@@ -2015,12 +2015,13 @@ namespace DockingApp.Pages.FileManager
                         this.leftClipSlider.Value = sliderMaximum * e.GetPosition(leftClipSlider).X / sliderWidth;
 
                         // The left handle cannot pass the right one. It is clamped to it and
-                        // disabled.
+                        // disabled until the other handle moves or the next trim starts.
                         if (leftClipSlider.Value > rightClipSlider.Value)
                         {
                             leftClipSlider.Value = rightClipSlider.Value;
                             leftClipSlider.IsEnabled = false;
                         }
+                        rightClipSlider.IsEnabled = true;
 
                         double CurrentPostion = leftClipSlider.Value / sliderMaximum;
                         videoTimeSlider.Value = leftClipSlider.Value;
@@ -2054,12 +2055,13 @@ namespace DockingApp.Pages.FileManager
                         this.rightClipSlider.Value = sliderMaximum * e.GetPosition(rightClipSlider).X / sliderWidth;
 
                         // The right handle cannot pass the left one. It is clamped to it and
-                        // disabled.
+                        // disabled until the other handle moves or the next trim starts.
                         if (rightClipSlider.Value < leftClipSlider.Value)
                         {
                             rightClipSlider.Value = leftClipSlider.Value;
                             rightClipSlider.IsEnabled = false;
                         }
+                        leftClipSlider.IsEnabled = true;
                         // After the end mark moves, playback jumps back to the left mark, so the
                         // preview starts at the clip's beginning.
                         double CurrentPostion = leftClipSlider.Value / (rightClipSlider.Maximum);
@@ -2086,6 +2088,8 @@ namespace DockingApp.Pages.FileManager
             this.BtnCancel.Visibility = Visibility.Visible;
             leftClipSlider.Visibility = Visibility.Visible;
             rightClipSlider.Visibility = Visibility.Visible;
+            leftClipSlider.IsEnabled = true;
+            rightClipSlider.IsEnabled = true;
 
             // Exit and the playlist buttons are locked while trimming. Cancel re-enables them.
             this.BtnFullSizeExit.IsEnabled = false;
