@@ -715,9 +715,11 @@ namespace DockingApp.BackUpProc
 					}
 					catch (Exception ex1)
 					{
-						// Only logged here: the file is not counted and the loop moves on to the
-						// next file.
+						// The file can't be checked or recorded, so the device stops with an error.
 						Console.WriteLine("{0}  FileInfo Exception : {1}" , funcName, ex1.Message);
+						backupDeviceInfo.Status = BackupProcStatus.BackUpProc_Err;
+						backupStaus = BackupThreadPoolStatus.BackupThreadError;
+						return false;
 					}
 				}
 
