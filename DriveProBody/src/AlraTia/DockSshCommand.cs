@@ -2466,17 +2466,15 @@ namespace DriveProBody.AlraTia
         }
 
         /// <summary>
-        /// Relies on stdout containing "No such file or directory". Errors go to stderr, which
-        /// senderCommandline discards, so a missing folder usually returns true as well.
+        /// A failed dir (its "No such file or directory" goes to stderr) or that text on stdout
+        /// means the folder is missing.
         /// </summary>
         internal static bool CheckFolderExist(SshClient sshClient, string folder)
         {
             string cmd = "dir " + QuoteShellArgument(folder);
             string result = "";
 
-            sendCmdLine(sshClient, cmd, ref result);
-
-            bool ret = result.Contains("No such file or directory");
+            bool ret = !sendCmdLine(sshClient, cmd, ref result) || result.Contains("No such file or directory");
 
             if (ret)
             {
@@ -2989,7 +2987,10 @@ namespace DriveProBody.AlraTia
 
                 var fileByteArray = File.ReadAllBytes(sourcePath);
 
-                ByteArrayToFile(MappingPath, fileByteArray);
+                if (!ByteArrayToFile(MappingPath, fileByteArray))
+                {
+                    return false;
+                }
 
                 Thread upgradeThread = new Thread(() =>
                 {
@@ -4811,9 +4812,7 @@ namespace DriveProBody.AlraTia
                         return false;
                     }
 
-                    // ret[1] is the output string, so the integer cases never match and the
-                    // default always gives None.
-                    switch (ret[1])
+                    switch (int.Parse(AlraTia.ParseResponse(ret[1].ToString())))
                     {
                         case 0:
                             diskStatus = DPBClass.BackupStatus.None;

@@ -134,5 +134,46 @@ namespace DriveProBody.Tests.Dock
 
             Assert.Contains("option hostname DPD6N-Test", ReadDock("etc/config/system"));
         }
+
+        [DockFact]
+        public void TheBackupStatusIsReadAsTheCamerasNumber()
+        {
+            Fresh();
+            WriteCam("s_16", "2");      // DPB_STATUS of this camera
+
+            Assert.True(Cam().GetBackupStatus(out DPBClass.BackupStatus status));
+
+            Assert.Equal(DPBClass.BackupStatus.Finished, status);
+        }
+
+        [DockFact]
+        public void AMissingDockFolderIsReportedMissing()
+        {
+            DPD6N dock = Fresh();
+            using (var client = new Renci.SshNet.SshClient(dock.connectionInfo))
+            {
+                Assert.True(DockSshCommand.CheckFolderExist(client, "/home/admin"));
+                Assert.False(DockSshCommand.CheckFolderExist(client, "/home/no-such-folder"));
+            }
+        }
+
+        [DockFact]
+        public void ADockFirmwareImageTheShareCannotTakeIsNotInstalled()
+        {
+            DPD6N dock = Fresh();
+            string image = Path.GetTempFileName();
+            string share = Path.Combine(Environment.CurrentDirectory, @"\\" + IP + @"\fw\install.img");
+            try
+            {
+                File.WriteAllText(image, "version=1.13.0\n");
+                Directory.Delete(DockPath("tmp/DPBFW"));            // the share's folder is gone
+                Run("/bin/ln", "-sfn", DockPath("tmp/DPBFW/install.img"), share);
+
+                Assert.False(dock.DockingFirmwareUpgrade(image));
+
+                Assert.Equal("v1.12.0", ReadDock("home/fw"));
+            }
+            finally { File.Delete(image); File.Delete(share); }
+        }
     }
 }

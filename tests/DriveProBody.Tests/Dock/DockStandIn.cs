@@ -38,7 +38,7 @@ namespace DriveProBody.Tests.Dock
             new DPBClass();   // builds the model command tables
         }
 
-        static void Run(string file, params string[] args)
+        internal static void Run(string file, params string[] args)
         {
             var psi = new ProcessStartInfo(file, string.Join(" ", args.Select(a => "'" + a.Replace("'", "'\\''") + "'")))
             { UseShellExecute = false, RedirectStandardError = true };
